@@ -1,0 +1,69 @@
+using System;
+using System.Collections;
+using System.ServiceProcess;
+using System.Runtime.Remoting;
+using System.Runtime.Remoting.Channels;
+using System.Runtime.Remoting.Channels.Tcp;
+using System.Runtime.Serialization.Formatters;
+using Bravorio.Communication.CommService.Contracts;
+using Bravorio.Communication.CommService.Properties;
+using log4net.Appender;
+using log4net.Layout;
+
+namespace Bravorio.Communication.CommService {
+   static class Program {
+      private static TcpChannel sTcpChannel;
+      private static RemoteServer sRemoteServer;
+      private static Service sServiceToRun;
+      
+      /// <summary>
+      /// The main entry point for the application.
+      /// </summary>
+      [STAThread]
+      static void Main() {
+
+         InitializeLogger();
+
+         sRemoteServer = new RemoteServer(Settings.Default.RemoteServerName);
+         System.Runtime.Remoting.ObjRef remoteRef = null;
+
+         sServiceToRun = new Service();
+         sRemoteServer.ServiceData = sServiceToRun;
+         try {
+            BinaryServerFormatterSinkProvider serverProvider = new BinaryServerFormatterSinkProvider();
+            serverProvider.TypeFilterLevel = TypeFilterLevel.Low;
+            IDictionary props = new Hashtable();
+            props["port"] = Settings.Default.RemotePort;
+            props["name"] = "RemoteServer";
+            props["exclusiveAddressUse"] = false;
+            sTcpChannel = new TcpChannel(props, null, serverProvider);
+
+            ChannelServices.RegisterChannel(sTcpChannel, false);
+            RemotingConfiguration.RegisterWellKnownServiceType(typeof(IRemoteServer), Constants.cServerRemotingId, 
+                                                               WellKnownObjectMode.Singleton);
+            // create a global reference to avoid re-marshalling
+             remoteRef = RemotingServices.Marshal(sRemoteServer,
+                                                  Constants.cServerRemotingId);
+
+            ServiceBase.Run(sServiceToRun);
+
+         } finally {
+             if (remoteRef != null) {
+                RemotingServices.Unmarshal(remoteRef);
+             }
+            if (sTcpChannel != null) {
+               ChannelServices.UnregisterChannel(sTcpChannel);
+            }
+         }
+      }
+
+      private static void InitializeLogger() {
+         if (Settings.Default.DebugOutput) {
+            OutputDebugStringAppender appender = new OutputDebugStringAppender();
+            appender.Layout = new PatternLayout("[%date] %-5level: %logger - %message%newline");
+            appender.ActivateOptions();
+            log4net.Config.BasicConfigurator.Configure(appender);
+         }
+      }
+   }
+}
