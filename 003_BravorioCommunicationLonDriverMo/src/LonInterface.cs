@@ -6,6 +6,7 @@ using System.Threading;
 using log4net;
 using Bravorio.Common;
 using Bravorio.Communication.Common;
+using Bravorio.Communication.CommService.Contracts;
 using System.Runtime.InteropServices;
 
 namespace Bravorio.Communication.LonDriverModule

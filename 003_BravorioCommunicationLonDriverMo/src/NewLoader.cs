@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using ICSharpCode.SharpZipLib.BZip2;
 using Bravorio.Common;
+using Bravorio.Common.CRC;
 using Bravorio.Communication.Common;
 using System.Threading;
 

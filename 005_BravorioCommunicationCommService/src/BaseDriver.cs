@@ -5,7 +5,7 @@ using System.Reflection;
 using System.Threading;
 using log4net;
 using Bravorio.Communication.Common;
-using Bravorio.Communication.Common.RoutingTable;
+using static Bravorio.Communication.Common.RoutingTable;
 
 
 namespace Bravorio.Communication.CommService.Contracts

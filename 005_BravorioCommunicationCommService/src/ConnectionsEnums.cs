@@ -6,6 +6,7 @@ namespace Bravorio.Communication.CommService.Contracts
    public enum ConnectionType
    {
       Lon = 0,
+      LonDevice = Lon,
       TcpIp = 1
    }
 
@@ -16,8 +17,12 @@ namespace Bravorio.Communication.CommService.Contracts
    public enum ConnectionQuality
    {
       Disconnected = 0,
+      Offline = Disconnected,
       Bad = 2,
+      Poor = Bad,
       Fair = 8,
-      Good = 10
+      Online = Fair,
+      Good = 10,
+      Excellent = Good
    }
 }

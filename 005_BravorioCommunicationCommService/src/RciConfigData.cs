@@ -21,7 +21,12 @@ namespace Bravorio.Communication.CommService.Contracts
       /// <summary>
       /// Ethernet Interface
       /// </summary>
-      SNI210
+      SNI210,
+
+      /// <summary>
+      /// Direct connection, no external module
+      /// </summary>
+      DirectSelectNoneIfModule
    };
 
 

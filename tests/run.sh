@@ -1,0 +1,13 @@
+#!/bin/bash
+# Builds the whole solution and runs every test under Mono.
+set -e
+cd "$(dirname "$0")/.."
+export MONO_IOMAP=all
+dotnet build Bravorio.sln -nologo -v q
+out=tests/Bravorio.Tests/bin/Debug
+set +e
+mono "$out/xunit.console.exe" "$out/Bravorio.Tests.dll" -parallel none -xml "$out/results.xml"
+rc=$?
+set -e
+grep -o '<assembly [^>]*>' "$out/results.xml" | sed -E 's/.*passed="([0-9]+)" failed="([0-9]+)" skipped="([0-9]+)".*/\1 passed, \2 failed, \3 skipped/'
+exit $rc
