@@ -39,8 +39,8 @@ namespace Bravorio.Communication.CommService {
             sTcpChannel = new TcpChannel(props, null, serverProvider);
 
             ChannelServices.RegisterChannel(sTcpChannel, false);
-            RemotingConfiguration.RegisterWellKnownServiceType(typeof(IRemoteServer), Constants.cServerRemotingId, 
-                                                               WellKnownObjectMode.Singleton);
+            // Marshal below publishes the object under this URI; registering the interface type
+            // as a well-known type as well makes Mono refuse the URI as already in use.
             // create a global reference to avoid re-marshalling
              remoteRef = RemotingServices.Marshal(sRemoteServer,
                                                   Constants.cServerRemotingId);
