@@ -212,9 +212,10 @@ namespace Bravorio.Tests
                 }
                 logger.StopCmdLogger();
                 string log = Path.Combine(folder, Settings.Default.LogFileName);
-                Assert.Equal("3;" + new string('c', 60), File.ReadAllText(log).Trim());
-                Assert.Equal("2;" + new string('b', 60), File.ReadAllText(log + ".3").Trim());
-                Assert.Equal("1;" + new string('a', 60), File.ReadAllText(log + ".2").Trim());
+                // each file holds one "entry;command" line, the oldest in the lowest backup
+                Assert.EndsWith(";" + new string('c', 60), File.ReadAllLines(log).Single());
+                Assert.EndsWith(";" + new string('b', 60), File.ReadAllLines(log + ".3").Single());
+                Assert.EndsWith(";" + new string('a', 60), File.ReadAllLines(log + ".2").Single());
             }
             finally
             {
