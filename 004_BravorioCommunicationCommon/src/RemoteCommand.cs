@@ -26,7 +26,7 @@ namespace Bravorio.Communication.Common
   public class RemoteCommand
   {
     private static readonly ILog sLog = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
-    private const string cXmlHeaderPart1 = "<?xml version=\"1.0\"?>\r\n";
+    private static readonly string cXmlHeaderPart1 = "<?xml version=\"1.0\"?>" + Environment.NewLine;
     private const string cXmlHeaderPart2 = " xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\" xmlns:xsd=\"http://www.w3.org/2001/XMLSchema\"";
     private const string cCommandEndTag = "</RcData>";
     private const string cCommandBeginTag = "<RcData>";
@@ -240,8 +240,8 @@ namespace Bravorio.Communication.Common
 
     #region private methods
     /// <summary>
-    /// The declaration is removed only when it matches cXmlHeaderPart1 exactly, including the CRLF;
-    /// any other form stays in the text.
+    /// The declaration is removed only when it matches cXmlHeaderPart1 exactly, including the line
+    /// break the serializer writes (Environment.NewLine); any other form stays in the text.
     /// </summary>
     private string RemoveXmlHeader(MemoryStream memStream)
     {

@@ -46,14 +46,14 @@ public class TimeFunctions
       int days = 0;
       int monthInc = 1;
       // Adds the full months before the current one. monthInc ends as the last month added, so it
-      // is greater than 2 only when the month is April or later.
+      // is 2 or more from March on, when February is counted.
       for (int i = 1; i < date.Month; i++)
       {
          days += DaysOfMonth[i];
          monthInc = i;
       }
       days += (date.Day - 1);
-      if (DateTime.IsLeapYear(date.Year) && monthInc > 2)
+      if (DateTime.IsLeapYear(date.Year) && monthInc >= 2)
       {
          days++;
       }
@@ -175,7 +175,7 @@ public class TimeFunctions
       }
 
       res += uint.Parse(strTime.Substring(0, 2));
-      if (DateTime.IsLeapYear(int.Parse(strTime.Substring(6, 4))) && monthInc > 2)
+      if (DateTime.IsLeapYear(int.Parse(strTime.Substring(6, 4))) && monthInc >= 2)
       {
          res++;
       }
