@@ -1,0 +1,45 @@
+using Bravorio.Communication.CommService.Contracts;
+using Bravorio.Communication.LonDriverModule;
+using Xunit;
+
+namespace Bravorio.Tests
+{
+    public class ContractsTests
+    {
+        [Fact]
+        public void RciLonConfigDataStrings()
+        {
+            var data = new RciLonConfigData(LonInterfaceType.XLONUSB, "04A2", "KEY", true);
+            Assert.Equal("04A2,KEY,XLONUSB", data.GetDataString());
+
+            var read = new RciLonConfigData();
+            read.SetDataFromString("04A2,KEY,5");
+            Assert.Equal(data, read);
+            Assert.Equal(data.GetHashCode(), read.GetHashCode());
+            read.SetDataFromString("04A2,KEY,6");
+            Assert.Equal(LonInterfaceType.SNI210, read.LonInterface);
+            Assert.NotEqual(data, read);
+        }
+
+        [Fact]
+        public void UsbBoardConfigDataStrings()
+        {
+            Assert.Equal("3,True", new UsbBoardConfigData("3", true).GetDataString());
+            var data = new UsbBoardConfigData();
+            data.SetDataFromString("7,True");
+            Assert.Equal("7", data.CardAddress);
+            Assert.True(data.IsCardConnected);
+            data.SetDataFromString("8,yes");
+            Assert.False(data.IsCardConnected);
+        }
+
+        [Fact]
+        public void DriverListFindsDriverByExactName()
+        {
+            var list = new DriverList { new LonDriver(), new LonDriver { DriverName = "Second" } };
+            Assert.Same(list[1], list["Second"]);
+            Assert.Same(list[0], list["LonDriver"]);
+            Assert.Null(list["londriver"]);
+        }
+    }
+}
