@@ -5,6 +5,8 @@ using System.Linq;
 
 namespace Bravorio.Communication.LoaderGUI
 {
+    using Common = Bravorio.Common;
+
     ///<summary>The AppDescriptor is part of a filter that allows to filter update files. 
     ///Additionally the Appdescriptor holds the current (compatible) Version of a Device</summary>
     public class AppDescriptor : IBravorioXMLElement

@@ -148,7 +148,7 @@ namespace Bravorio.Communication.LoaderGUI
                         CurrentDownloadObject.AppDescriptorQueue.Clear();
                         CurrentDownloadObject.AppDescriptorQueue.Add(newAppDescriptor);
 
-                        if (newAppDescriptor.AdditionalFilter != AppDescriptor.AdditionalFilterKind.None)
+                        if (newAppDescriptor.AdditionalFilter != ApplicationFilterType.None)
                         {
                             // Placeholder for the sub-variant. It is replaced when SelectedIndex
                             // is set to 0 below, which raises the filter handler. That handler

@@ -15,6 +15,8 @@ using System.Linq;
 using System.Text;
 using System.Threading;
 using System.Xml.Serialization;
+using ObjectType = Bravorio.Communication.Common.DownloadObjectType;
+using ResourceType = Bravorio.Communication.Common.DownloadResourceType;
 
 namespace Bravorio.Communication.LoaderGUI
 {

@@ -9,7 +9,6 @@ using DevExpress.Utils;
 using DevExpress.Utils.Drawing;
 using System.Xml.Serialization;
 using System.Reflection;
-using Bravorio.Common.Helpers;
 using DevExpress.XtraTreeList.Columns;
 using DevExpress.XtraTreeList;
 using DevExpress.XtraTreeList.Nodes;

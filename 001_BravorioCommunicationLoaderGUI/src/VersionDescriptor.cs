@@ -5,6 +5,8 @@ using System.Linq;
 
 namespace Bravorio.Communication.LoaderGUI
 {
+    using Common = Bravorio.Common;
+
     ///<summary>Describes the indivudial properties and the required filter properties for an update file</summary>
     public class VersionDescriptor : IBravorioXMLElement
     {

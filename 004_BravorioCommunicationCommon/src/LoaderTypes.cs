@@ -72,7 +72,8 @@ namespace Bravorio.Communication.Common
 
     public enum DownloadResourceType
     {
-        File = 0
+        File = 0,
+        ResourceFileSystem = File
     }
 
     public enum CheckMethodType
