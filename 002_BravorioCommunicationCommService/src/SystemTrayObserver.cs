@@ -60,6 +60,10 @@ namespace Bravorio.Communication.CommServiceManager
             mServiceController = serviceController;
             // Mostramos el estado.
             UpdateServiceStatus();
+            // The timer polls the service, so icon and menu items follow its state.
+            mTimer.Interval = 1000;
+            mTimer.Tick += delegate { UpdateIconAndControlItems(); };
+            mTimer.Start();
         }
         #endregion
 

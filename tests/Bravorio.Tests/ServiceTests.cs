@@ -16,16 +16,24 @@ using Xunit;
 namespace Bravorio.Tests
 {
     /// <summary>
-    /// The communication service on a free loopback port, shared by the tests of one class.
+    /// The communication service on a free loopback port, shared by the tests of one class, with its
+    /// RemoteServer published by Remoting on another free port, as the service's Main does.
     /// </summary>
     public sealed class ServiceFixture : IDisposable
     {
         public readonly Service Service = new Service();
+        public readonly int RemotePort = FreePort();
+        private readonly TcpChannel mChannel;
+        private readonly RemoteServer mRemoteServer = new RemoteServer("TestServer");
 
         public ServiceFixture()
         {
             Settings.Default["ServerTcpPort"] = FreePort();
             Service.StartServer();
+            mChannel = new TcpChannel(RemotePort);
+            ChannelServices.RegisterChannel(mChannel, false);
+            mRemoteServer.ServiceData = Service;
+            RemotingServices.Marshal(mRemoteServer, Constants.cServerRemotingId);
         }
 
         public static int FreePort()
@@ -39,6 +47,8 @@ namespace Bravorio.Tests
 
         public void Dispose()
         {
+            RemotingServices.Disconnect(mRemoteServer);
+            ChannelServices.UnregisterChannel(mChannel);
             Service.StopServer();
         }
     }
@@ -176,24 +186,11 @@ namespace Bravorio.Tests
                 driver.Send(request.LogicalSource, Svc + "\\ListDrv", RemoteCommand.CommandType.cGetConnectedDevicesAnswer, ToBase64(devices));
                 Assert.Equal(RemoteCommand.CommandType.cGetConnectedDevicesAnswer, app.Receive().Command);
 
-                int port = ServiceFixture.FreePort();
-                var channel = new TcpChannel(port);
-                ChannelServices.RegisterChannel(channel, false);
-                var server = new RemoteServer("TestServer") { ServiceData = mFixture.Service };
-                ObjRef reference = RemotingServices.Marshal(server, Constants.cServerRemotingId);
-                try
-                {
-                    var remote = (IRemoteServer)Activator.GetObject(typeof(IRemoteServer), string.Format("tcp://127.0.0.1:{0}/{1}", port, Constants.cServerRemotingId));
-                    Assert.Equal("TestServer", remote.ServerName);
-                    ClientInformation info = remote.CommServiceData.ServiceData.ClientInformationList.Single(c => c.Name == Svc + "\\ListDrv");
-                    Assert.Equal(Svc + "\\ListDrv\\Dev7", info.ConnectedDevices.Single().DeviceID);
-                    Assert.True(remote.CommServiceData.ServiceData.ReceivedPackets >= 4);
-                }
-                finally
-                {
-                    RemotingServices.Disconnect(server);
-                    ChannelServices.UnregisterChannel(channel);
-                }
+                var remote = (IRemoteServer)Activator.GetObject(typeof(IRemoteServer), string.Format("tcp://127.0.0.1:{0}/{1}", mFixture.RemotePort, Constants.cServerRemotingId));
+                Assert.Equal("TestServer", remote.ServerName);
+                ClientInformation info = remote.CommServiceData.ServiceData.ClientInformationList.Single(c => c.Name == Svc + "\\ListDrv");
+                Assert.Equal(Svc + "\\ListDrv\\Dev7", info.ConnectedDevices.Single().DeviceID);
+                Assert.True(remote.CommServiceData.ServiceData.ReceivedPackets >= 4);
             }
         }
 

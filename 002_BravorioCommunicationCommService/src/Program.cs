@@ -1,0 +1,56 @@
+using System;
+using System.Globalization;
+using System.ServiceProcess;
+using System.Threading;
+using System.Windows.Forms;
+using Bravorio.Communication.CommServiceManager.Properties;
+using DevExpress.XtraEditors;
+
+namespace Bravorio.Communication.CommServiceManager
+{
+  static class Program
+  {
+    /// <summary>
+    /// Shared by every instance of the program, so only the first one runs.
+    /// </summary>
+    private static readonly Guid cInstanceGuid = new Guid("6c1f3e52-8d0b-4f57-9a43-2b7e5d1c9f08");
+
+    /// <summary>
+    /// Puts the icon of the service named by the settings into the system tray.
+    /// </summary>
+    [STAThread]
+    static void Main()
+    {
+      SingleInstance singleInstance = new SingleInstance(cInstanceGuid);
+      if (singleInstance.IsRunning)
+      {
+        return;
+      }
+      using (singleInstance)
+      {
+        if (!string.IsNullOrEmpty(Settings.Default.Culture))
+        {
+          Thread.CurrentThread.CurrentUICulture = new CultureInfo(Settings.Default.Culture);
+        }
+        Application.EnableVisualStyles();
+
+        SystemTrayObserver observer;
+        try
+        {
+          observer = new SystemTrayObserver(new ServiceController(Settings.Default.ServiceName));
+        }
+        catch (InvalidOperationException)
+        {
+          // ServiceController throws on the first status read of a service that is not installed.
+          XtraMessageBox.Show(string.Format(Resources.Message_ServerNotInstalled, Settings.Default.ServiceName),
+            Resources.Caption_Information, MessageBoxButtons.OK, MessageBoxIcon.Error);
+          return;
+        }
+        using (observer)
+        {
+          Application.Run();
+        }
+      }
+    }
+  }
+}
