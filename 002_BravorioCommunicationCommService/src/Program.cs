@@ -34,19 +34,20 @@ namespace Bravorio.Communication.CommServiceManager
         }
         Application.EnableVisualStyles();
 
-        SystemTrayObserver observer;
+        ServiceController serviceController = new ServiceController(Settings.Default.ServiceName);
         try
         {
-          observer = new SystemTrayObserver(new ServiceController(Settings.Default.ServiceName));
+          // The first status read throws for a service that is not installed; it is checked before
+          // the tray icon is made.
+          _ = serviceController.Status;
         }
         catch (InvalidOperationException)
         {
-          // ServiceController throws on the first status read of a service that is not installed.
           XtraMessageBox.Show(string.Format(Resources.Message_ServerNotInstalled, Settings.Default.ServiceName),
             Resources.Caption_Information, MessageBoxButtons.OK, MessageBoxIcon.Error);
           return;
         }
-        using (observer)
+        using (new SystemTrayObserver(serviceController))
         {
           Application.Run();
         }

@@ -16,7 +16,7 @@ namespace Bravorio.Communication.CommServiceManager
   internal class ServiceManagerDialog : XtraForm
   {
     private readonly TreeView mTreeView = new TreeView { Dock = DockStyle.Fill };
-    private readonly InformationContainerControl mInformationContainerControl = new InformationContainerControl { Dock = DockStyle.Bottom, Height = 90 };
+    private readonly InformationContainerControl mInformationContainerControl = new InformationContainerControl { Dock = DockStyle.Bottom, Height = 90, Visible = false };
     private readonly RciLonConfigDataControl mRciLonConfigDataControl = new RciLonConfigDataControl { Dock = DockStyle.Fill };
     private readonly SimpleButton mButtonClose = new SimpleButton { Dock = DockStyle.Bottom, Text = "Close", DialogResult = DialogResult.Cancel };
     private readonly IRemoteServer mRemoteServer;
@@ -104,6 +104,7 @@ namespace Bravorio.Communication.CommServiceManager
         mRciLonConfigDataControl.Data = config;
       }
       mInformationContainerControl.InnerControl = config == null ? null : mRciLonConfigDataControl;
+      mInformationContainerControl.Visible = config != null;
     }
   }
 }

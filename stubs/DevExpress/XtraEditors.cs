@@ -226,10 +226,14 @@ namespace DevExpress.XtraEditors
     }
 
     /// <summary>
-    /// A combo box; EditValue is the selected item.
+    /// A combo box; EditValue is the selected item, kept apart from the list as in DevExpress, so that a
+    /// value set before the list is filled is selected once it is.
     /// </summary>
     public class ComboBoxEdit : ComboBox
     {
+        private object mEditValue;
+        private bool mSelectingEditValue;
+
         public ComboBoxEdit()
         {
             Properties = new RepositoryItemComboBox(this);
@@ -239,8 +243,31 @@ namespace DevExpress.XtraEditors
 
         public object EditValue
         {
-            get { return SelectedItem; }
-            set { SelectedItem = value; }
+            get { return mEditValue; }
+            set { mEditValue = value; SelectedItem = value; }
+        }
+
+        /// <summary>
+        /// Selects the edit value in the list without raising SelectedIndexChanged, as the value is unchanged.
+        /// </summary>
+        internal void SelectEditValue()
+        {
+            mSelectingEditValue = true;
+            SelectedItem = mEditValue;
+            mSelectingEditValue = false;
+        }
+
+        protected override void OnSelectedIndexChanged(EventArgs e)
+        {
+            // Clearing the list leaves the edit value as it is.
+            if (SelectedIndex >= 0)
+            {
+                mEditValue = SelectedItem;
+            }
+            if (!mSelectingEditValue)
+            {
+                base.OnSelectedIndexChanged(e);
+            }
         }
     }
 
@@ -349,7 +376,7 @@ namespace DevExpress.XtraEditors.Repository
         public RepositoryItemComboBox(ComboBox owner)
         {
             mOwner = owner;
-            Items = new ComboBoxItemCollection(owner.Items);
+            Items = new ComboBoxItemCollection(owner);
         }
 
         public ComboBoxItemCollection Items { get; }
@@ -368,11 +395,13 @@ namespace DevExpress.XtraEditors.Repository
 
     public class ComboBoxItemCollection
     {
+        private readonly ComboBox mOwner;
         private readonly ComboBox.ObjectCollection mItems;
 
-        public ComboBoxItemCollection(ComboBox.ObjectCollection items)
+        public ComboBoxItemCollection(ComboBox owner)
         {
-            mItems = items;
+            mOwner = owner;
+            mItems = owner.Items;
         }
 
         public void Clear()
@@ -382,7 +411,9 @@ namespace DevExpress.XtraEditors.Repository
 
         public int Add(object item)
         {
-            return mItems.Add(item);
+            int index = mItems.Add(item);
+            (mOwner as ComboBoxEdit)?.SelectEditValue();
+            return index;
         }
 
         public void AddRange(ICollection items)
@@ -391,6 +422,7 @@ namespace DevExpress.XtraEditors.Repository
             {
                 mItems.Add(item);
             }
+            (mOwner as ComboBoxEdit)?.SelectEditValue();
         }
     }
 

@@ -31,19 +31,22 @@ namespace Bravorio.Tests
         [Fact]
         public void StartAndStopFollowTheServiceState()
         {
-            // a service of its own name, so its lock file is the test's alone
-            string name = "TrayTest" + Guid.NewGuid().ToString("N");
+            // a service name of the test's own, so its lock file is not that of a service run by hand
+            const string name = "BravorioTrayTest";
             Environment.SetEnvironmentVariable(name + "_EXE", typeof(Service).Assembly.Location);
             using (var observer = new SystemTrayObserver(new ServiceController(name)))
             {
                 var start = Field<ToolStripMenuItem>(observer, "mToolStripMenuItemStart");
                 var stop = Field<ToolStripMenuItem>(observer, "mToolStripMenuItemStop");
+                var menu = Field<ContextMenuStrip>(observer, "mContextMenuStrip");
                 Assert.True(start.Enabled && !stop.Enabled);
 
                 foreach (ToolStripMenuItem item in new[] { start, stop })
                 {
                     bool wasStopped = item == start;
-                    item.PerformClick();
+                    // as a click on the item in the icon's menu (Mono's PerformClick does not reach the menu)
+                    typeof(ToolStrip).GetMethod("OnItemClicked", BindingFlags.NonPublic | BindingFlags.Instance)
+                        .Invoke(menu, new object[] { new ToolStripItemClickedEventArgs(item) });
                     for (int i = 0; i < 200 && start.Enabled == wasStopped; i++)
                     {
                         Thread.Sleep(50);
