@@ -79,7 +79,7 @@ namespace Bravorio.Communication.LonDriverModule
                         // Strips the leading colon of the record so only hex digits are converted.
                         hexLine = hexLine.TrimStart(new char[] { ':' });
 
-                        ByteBuffer dataBuffer = new ByteBuffer(BinaryConversions.HexStringToBytes(hexLine));
+                        ByteBuffer dataBuffer = new ByteBuffer(BinaryConversions.HexStringToBytes(hexLine, false));
 
                         // The checksum result is ignored, so a bad line is still sent.
                         CheckIntelHexLine(dataBuffer);
