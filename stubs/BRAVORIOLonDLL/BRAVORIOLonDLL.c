@@ -324,7 +324,7 @@ int INT_ReadNonBlocking(int32_t h, u8 *buf, int16_t size) { return readframe(h, 
 
 int INT_ReadBlocking(int32_t h, u8 *buf, int16_t size) { return readframe(h, buf, size, 1); }
 
-/* A request to the interface itself: 0x6A reads its domain entry, 0x63 writes it */
+/* A request to the interface itself (INT_Write sends the same): 0x6A reads its domain entry, 0x63 writes it */
 int INT_SendLocalRequest(int32_t h, const u8 *m, int16_t len)
 {
     if (h < 1 || h > nif || len < 1) return -1;
