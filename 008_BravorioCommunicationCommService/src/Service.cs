@@ -128,8 +128,15 @@ namespace Bravorio.Communication.CommService {
                   Interlocked.Increment(ref mReceivedPackets);
                   mLogEventQueue.Enqueue(datagram);
                   RemoteCommand command = RemoteCommand.FromStream(datagram);
-                  if (command != null) {
-                     ProcessCommand(client, command);
+                  try {
+                     if (command != null) {
+                        ProcessCommand(client, command);
+                     }
+                  } catch (Exception ex) when (ex is FormatException || ex is System.Xml.XmlException || ex is InvalidOperationException) {
+                     // a bad table in one message must not end the client's connection
+                     if (sLog.IsErrorEnabled) {
+                        sLog.ErrorFormat("Message '{0}' from '{1}' not processed: {2}", command.Command, client.ID, ex.Message);
+                     }
                   }
                }
             }

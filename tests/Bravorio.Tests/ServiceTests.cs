@@ -154,6 +154,9 @@ namespace Bravorio.Tests
                 Assert.Equal(Svc + "\\App", received.LogicalSource);
                 Assert.Equal("01 02", received.Parameter);
 
+                // a table that cannot be read is dropped, and the connection stays
+                app.Send(Svc, Svc + "\\App", RemoteCommand.CommandType.cRoutingTable, string.Empty);
+
                 var table = new RoutingTable.RoutingTableDataTable();
                 table.AddRoutingTableRow(Svc + "\\Drv", string.Empty);
                 table.AddRoutingTableRow(Svc + "\\Drv\\Loader", "LoaderInterface");
