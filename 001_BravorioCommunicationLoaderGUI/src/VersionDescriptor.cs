@@ -91,9 +91,7 @@ namespace Bravorio.Communication.LoaderGUI
             retVal.Type = this.GetType().ToString();
             List<BravorioElementType> tmp = new List<BravorioElementType>();
             tmp.Add(new BravorioElementType() { Name = "BuildDate", Type = "string", Value = BuildDate.ToString() });
-            // The literal text is written, not the stored description, so a round trip replaces it
-            // with the word VersionDescription.
-            tmp.Add(new BravorioElementType() { Name = "VersionDescription", Type = "string", Value = "VersionDescription" });
+            tmp.Add(new BravorioElementType() { Name = "VersionDescription", Type = "string", Value = VersionDescription });
             // Writes the expanded path, so variables present at load time are not saved back.
             tmp.Add(new BravorioElementType() { Name = "FileName", Type = "string", Value = FileName.ToString() });
             tmp.Add(new BravorioElementType() { Name = "ReleaseKind", Type = "string", Value = ReleaseKind.ToString() });
