@@ -56,9 +56,9 @@ namespace Bravorio.Communication.LoaderGUI
             mCommServiceConnection.DeviceListRequestReceived += DeviceListRequestReceived;
             mCommServiceConnection.DeviceListReceived += DeviceListReceived;
 
+            CreateDefaultDescriptors();
             // Die Verbindung zum Kommunikations-Dienst aufbauen
             mCommServiceConnection.ConnectToCommService();
-            CreateDefaultDescriptors();
             DriverStatus = DriverStatusType.dsInitializing;
         } 
         #endregion
