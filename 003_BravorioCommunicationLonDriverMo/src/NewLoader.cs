@@ -620,15 +620,15 @@ namespace Bravorio.Communication.LonDriverModule
                             // synchronize all nodes and continue side by side commanding all of them to close the connection 
                             LoaderStatus.Status = LoaderStatusType.Closing;
                             this.FireStatusChanged();
+                            // The reset drops any signal left from the attach phase, so this wait
+                            // returns only after the closing phase ends.
+                            TaskFinishedEvent.Reset();
                             foreach (SyncObject syncObject in NodeSyncObjects.Values)
                             {
                                 // Threads in tsAborted are not released here.
                                 if (syncObject.Status != ThreadStatus.tsAborted) // vypustenie thradu s rozpadnutou komunikaciou (v2.04)
                                     syncObject.MasterThreadEvent.Set();
                             }
-                            // The reset drops any signal left from the attach phase, so this wait
-                            // returns only after the closing phase ends.
-                            TaskFinishedEvent.Reset();
                             TaskFinishedEvent.WaitOne();
 
                             {  // whole communication is finished here
