@@ -49,9 +49,9 @@ namespace Bravorio.Communication.Common
         Aborted = 9,
         lsAborted = Aborted,
         AbortedDownload = Aborted,
+        FailedDownloading = Aborted,
 
         FailedAttaching = 10,
-        FailedDownloading = 11,
         DownloadSucceededForDevice = 12,
         UnsupportedDownloadType = 13,
         Error = 14

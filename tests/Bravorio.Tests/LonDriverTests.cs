@@ -91,9 +91,9 @@ namespace Bravorio.Tests
 
         /// <summary>
         /// Hands a loader descriptor for the LME nodes to the driver, starts the loader and returns
-        /// every status it reports up to its end.
+        /// every status it reports up to its end; with abort, LoaderAbort follows the first progress.
         /// </summary>
-        public List<LoaderStatus> Load(string file, int compression, int check)
+        public List<LoaderStatus> Load(string file, int compression, int check, bool abort = false)
         {
             LoaderDescriptor descriptor = new LoaderDescriptor { ObjectType = (int)DownloadObjectType.NortaRenDownload, ResourceName = file, Compression = compression, CheckMethod = check };
             descriptor.DownloadTargets.AddRange(Lon.DeviceListByDeviceID.Keys.Where(x => x.Contains("LME")));
@@ -107,6 +107,11 @@ namespace Bravorio.Tests
             {
                 string status = Next(x => x.Command == "LoaderStatus" && x.LogicalSource == loader).Parameter;
                 statuses.Add((LoaderStatus)new XmlSerializer(typeof(LoaderStatus)).Deserialize(new MemoryStream(Convert.FromBase64String(status))));
+                if (abort && statuses.Last().Status == LoaderStatusType.Downloading && statuses.Last().Progress > 0)
+                {
+                    Send(loader, "LoaderAbort", "");
+                    abort = false;
+                }
             }
             while (!string.IsNullOrEmpty(statuses.Last().NeuronString) || statuses.Last().Status < LoaderStatusType.Finished);
             return statuses;
@@ -175,6 +180,30 @@ namespace Bravorio.Tests
         public void NewLoaderEndsFailedForAMissingFile()
         {
             Assert.Equal(LoaderStatusType.Failed, mRig.Load(mRig.Hex + ".missing", 0, 0).Last().Status);
+        }
+
+        /// <summary>
+        /// 512 blocks take the loader over 7 s, so the abort comes while they go out. The driver drops
+        /// the loader as it sends its final status, so it reports ready again.
+        /// </summary>
+        [Fact]
+        public void AbortedNewLoaderDownloadEndsAbortedAndLeavesTheDriverReady()
+        {
+            StringBuilder hex = new StringBuilder();
+            for (int address = 0; address < 0x4000; address += 16)
+            {
+                byte[] record = new byte[] { 16, (byte)(address >> 8), (byte)address, 0 }.Concat(Enumerable.Repeat((byte)(address >> 4), 16)).ToArray();
+                hex.AppendFormat(":{0}{1:X2}\n", BitConverter.ToString(record).Replace("-", ""), (byte)-record.Sum(x => x));
+            }
+            string file = Path.Combine(Path.GetTempPath(), "lon-large.hex");
+            File.WriteAllText(file, hex + ":00000001FF\n");
+
+            Assert.Equal(LoaderStatusType.Aborted, mRig.Load(file, 0, 0, true).Last().Status);
+            Assert.True(SpinWait.SpinUntil(() =>
+            {
+                mRig.Send(LonRig.DriverID, "DriverStatus", "");
+                return mRig.Next(x => x.Command == "DriverStatus").Parameter == "StatusReady";
+            }, 5000));
         }
 
         /// <summary>
