@@ -61,8 +61,8 @@ namespace Bravorio.Communication.CommService.Contracts
       #region Event Handler
 
       /// <summary>
-      /// Runs on an I/O thread for each completed read and always re-arms the next read, so
-      /// ProcessData must not block for long.
+      /// Runs on an I/O thread for each completed read and re-arms the next read until the peer
+      /// closes the connection or a read fails, so ProcessData must not block for long.
       /// </summary>
       private void OnDataReceived(IAsyncResult asyn)
       {
@@ -73,8 +73,8 @@ namespace Bravorio.Communication.CommService.Contracts
             var data = new byte[noOfReceivedBytes];
             Buffer.BlockCopy(state, 0, data, 0, noOfReceivedBytes);
 
-            // A zero-byte read means the peer closed the connection; nothing is parsed, but
-            // another read is still started.
+            // A zero-byte read means the peer closed the connection; the socket is closed and no
+            // further read is started.
             if (data.Length != 0)
             {
                byte[] tmpData = data;
@@ -117,6 +117,11 @@ namespace Bravorio.Communication.CommService.Contracts
                   }
                }
             }
+            else
+            {
+               mSocket.Close();
+               return;
+            }
             // Only one receive is outstanding at a time; the next starts after the current
             // datagrams are processed.
             WaitForData(mSocket);
@@ -132,10 +137,11 @@ namespace Bravorio.Communication.CommService.Contracts
          catch (SocketException se)
          {
 
-            if (sLog.IsDebugEnabled)
+            if (sLog.IsErrorEnabled)
             {
-               sLog.DebugFormat("{0}: '{1}'", mDriverName, se.Message);
+               sLog.ErrorFormat("{0}: '{1}'", mDriverName, se.Message);
             }
+            mSocket.Close();
          }
       }
 

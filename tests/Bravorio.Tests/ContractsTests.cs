@@ -1,3 +1,8 @@
+using System;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using Bravorio.Communication.Common;
 using Bravorio.Communication.CommService.Contracts;
 using Bravorio.Communication.LonDriverModule;
 using Xunit;
@@ -31,6 +36,53 @@ namespace Bravorio.Tests
             Assert.True(data.IsCardConnected);
             data.SetDataFromString("8,yes");
             Assert.False(data.IsCardConnected);
+        }
+
+        class PlainDriver : BaseDriver
+        {
+            public PlainDriver() : base("Plain") { }
+            public Socket Socket { get { return mSocket; } }
+            protected override void ProcessData(RemoteCommand command) { }
+            protected override void DriverThreadMethod() { }
+            protected override void StartCommunication() { }
+        }
+
+        static bool IsClosed(Socket socket)
+        {
+            try { return socket.Available < 0; }
+            catch (ObjectDisposedException) { return true; }
+            catch (SocketException) { return false; }
+        }
+
+        [Fact]
+        public void BaseDriverClosesSocketWhenServerEndsOrResetsConnection()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            try
+            {
+                foreach (bool reset in new[] { false, true })
+                {
+                    var driver = new PlainDriver();
+                    driver.StartCommunication((IPEndPoint)listener.LocalEndpoint);
+                    Socket server = listener.AcceptSocket();
+                    if (reset)
+                        server.LingerState = new LingerOption(true, 0);
+                    server.Close();
+                    try
+                    {
+                        Assert.True(SpinWait.SpinUntil(() => IsClosed(driver.Socket), 5000), reset ? "reset" : "closed");
+                    }
+                    finally
+                    {
+                        driver.StopCommunication();
+                    }
+                }
+            }
+            finally
+            {
+                listener.Stop();
+            }
         }
 
         [Fact]
