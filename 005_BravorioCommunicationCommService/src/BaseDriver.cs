@@ -158,7 +158,15 @@ namespace Bravorio.Communication.CommService.Contracts
       private void OpenSocket()
       {
          mSocket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
-         mSocket.Connect(mIpEndPoint);
+         try
+         {
+            mSocket.Connect(mIpEndPoint);
+         }
+         catch
+         {
+            mSocket.Close();
+            throw;
+         }
          // A read returns at most 1000 bytes; longer datagrams arrive across several reads and are
          // joined via mIncompleteData.
          mDataBuffer = new byte[1000];
