@@ -125,9 +125,9 @@ namespace Bravorio.Communication.CommService.Contracts
          string[] settings = data.Split(',');
          mNeuronId = settings[0];
          mLicenseKey = settings[1];
-         // Parses the third field as an integer, e.g. "5" gives XLONUSB, so an enum name as
-         // written by GetDataString throws FormatException.
-         mLonInterface = (LonInterfaceType)Convert.ToInt32(settings[2]);
+         // Parses the third field as the enum name written by GetDataString or as its integer,
+         // e.g. "XLONUSB" or "5" give XLONUSB.
+         mLonInterface = (LonInterfaceType)Enum.Parse(typeof(LonInterfaceType), settings[2]);
       }
 
       /// <summary>

@@ -24,6 +24,8 @@ namespace Bravorio.Tests
             read.SetDataFromString("04A2,KEY,6");
             Assert.Equal(LonInterfaceType.SNI210, read.LonInterface);
             Assert.NotEqual(data, read);
+            read.SetDataFromString(data.GetDataString());
+            Assert.Equal(data, read);
         }
 
         [Fact]
