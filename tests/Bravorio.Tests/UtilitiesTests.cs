@@ -1,10 +1,12 @@
 using System;
 using System.Data;
+using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using Bravorio.Utilities;
 using Bravorio.Utilities.ByteConverter;
+using Bravorio.Utilities.Controls;
 using Bravorio.Utilities.Csv;
 using Bravorio.Utilities.RemotePC;
 using Xunit;
@@ -102,6 +104,20 @@ namespace Bravorio.Tests
         {
             Assert.Equal("No such file or directory (2)", API_Error.GetAPIErrorMessageDescription(2));
             Assert.Equal("none", API_Error.GetAPIErrorMessageDescription(100000));
+        }
+
+        [Fact]
+        public void AutoSizeableLabelShrinksOnlyUntilTheTextFits()
+        {
+            using (var form = new Form())
+            {
+                var control = new AutoSizeableLabelControl { Size = new Size(360, 20) };
+                form.Controls.Add(control);
+                // Three lines are taller than the client; they fit the width at the first size
+                // tried, two thirds of the client height in points.
+                control.Text = "1099" + Environment.NewLine + "Muster Hans" + Environment.NewLine + "SUI";
+                Assert.Equal(40 / 3.0, control.Controls[0].Font.Size, 2);
+            }
         }
 
         [Fact]

@@ -59,9 +59,8 @@ namespace Bravorio.Utilities.Controls
 
                             size++;
                             sizeOriginal = gfx.MeasureString(strText, font);
-                            // Without MaxFont this stays true, so only the 100-pass limit or the
-                            // 1-point break ends the loop.
-                            maxFontReached = (this.mMaxFont == null || (this.mMaxFont != null && font.Size > this.mMaxFont.Size));
+                            // Without MaxFont this stays false, so the loop ends once the width fits.
+                            maxFontReached = (this.mMaxFont != null && font.Size > this.mMaxFont.Size);
                         }
                         while ((sizeOriginal.Width > this.ClientSize.Width - 2 * this.mTextPadding || maxFontReached) && size < 100);
 
