@@ -158,6 +158,11 @@ namespace Bravorio.Utilities
           foreach (var val in split)
           {
               var split2 = val.Split(dash, StringSplitOptions.RemoveEmptyEntries);
+              // An entry of dashes only, which Validate accepts, holds no number and is skipped.
+              if (split2.Length == 0)
+              {
+                  continue;
+              }
               
               // A piece like "1-2-3" would use only the first and last numbers here; Validate
               // rejects it, but Parse does not.

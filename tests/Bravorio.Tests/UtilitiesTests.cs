@@ -25,6 +25,8 @@ namespace Bravorio.Tests
             values.EnableZeroValues = values.EnableDuplicatedValues = true;
             Assert.Equal(new[] { 0, 1, 2, 3, 3, 5 }, values.GetSortedValues());
             Assert.Equal("CA", new string(new IntegerValues { Values = "3;1" }.GetValuesAsChar()));
+            // An entry of a dash alone passes validation and holds no value.
+            Assert.Equal(new[] { 1, 4 }, new IntegerValues { Values = "1;-;4" }.GetValues());
         }
 
         [Fact]
