@@ -79,7 +79,7 @@ namespace Bravorio.Tests
             CsvWriter.DataTableToCsv(table, false, file, CsvSettings.sDefault);
             CsvWriter.DataTableToCsv(table, true, file, CsvSettings.sDefault);
             string rows = "\"Device;Name\";Node" + Environment.NewLine + "\"x;y\";3" + Environment.NewLine;
-            Assert.Equal(rows + rows, File.ReadAllText(file));
+            Assert.Equal(rows + "\"x;y\";3" + Environment.NewLine, File.ReadAllText(file));
             File.Delete(file);
             Assert.Throws<ArgumentNullException>(() => CsvWriter.DataTableToCsv(table, false, "", CsvSettings.sDefault));
         }

@@ -85,8 +85,9 @@ namespace Bravorio.Utilities.Csv
             {
                 throw new ArgumentNullException("fileName");
             }
-            // The file is opened in append mode when asked, yet the header row is written every
-            // time, so appending repeats the header.
+            // The file is opened in append mode when asked; the header row is written only when
+            // there are no rows in it yet to append to.
+            var writeHeader = !append || !File.Exists(fileName) || new FileInfo(fileName).Length == 0;
             using (var writer = new StreamWriter(fileName,append,csvSettings.Encoding))
             {
                 // write column header
@@ -97,7 +98,10 @@ namespace Bravorio.Utilities.Csv
                     // when no caption is set.
                     values[i] = dataTable.Columns[i].Caption;
                 }
-                writer.WriteLine(BuildCsvLine(csvSettings, values));
+                if (writeHeader)
+                {
+                    writer.WriteLine(BuildCsvLine(csvSettings, values));
+                }
 
                 //for each row 
                 foreach (DataRow row in dataTable.Rows)
