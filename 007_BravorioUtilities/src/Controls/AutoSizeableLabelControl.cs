@@ -48,8 +48,11 @@ namespace Bravorio.Utilities.Controls
                         {
                             // Sizes are tried from two thirds of the client height in points,
                             // dropping one point per pass; for a client height of 60 that is 40,
-                            // 39, 38 and so on, never below 1.
+                            // 39, 38 and so on, never below 1. The size tried before is
+                            // disposed; the starting font is not this loop's own.
+                            Font previous = font;
                             font = new Font(font.FontFamily.Name, Math.Max(this.ClientSize.Height * 2f / 3f - size, 1f), font.Style);
+                            if (size > 0) previous.Dispose();
                             // Once the clamp reaches 1 point no smaller size exists, so the loop
                             // ends and keeps the 1-point font.
                             if (font.Size == 1.0f)
@@ -84,7 +87,10 @@ namespace Bravorio.Utilities.Controls
                                 int size = 0;
                                 do
                                 {
+                                    // The font before, widened or tried, is this method's own.
+                                    Font previous = font;
                                     font = new Font(font.FontFamily.Name, Math.Max(1.0f, Math.Abs(this.ClientSize.Height * 2f / 3f - size)), font.Style);
+                                    previous.Dispose();
                                     size++;
                                     sizeOriginal = gfx.MeasureString(strText, font);
                                 }

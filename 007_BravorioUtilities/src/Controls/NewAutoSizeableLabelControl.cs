@@ -13,6 +13,7 @@ namespace Bravorio.Utilities.Controls
     public class NewAutoSizeableLabelControl : LabelControl
     {
         private float mFontSizeMaximum = 256.0f;
+        private System.Drawing.Font mFittedFont;
 
         public NewAutoSizeableLabelControl()
         {
@@ -123,7 +124,11 @@ namespace Bravorio.Utilities.Controls
                 // The size the search settles on can still be above the maximum, which was only
                 // used to pick the start point, so it is capped here.
                 fontSize = Math.Min(fontSize, mFontSizeMaximum);
+                var previousFont = base.Font;
                 base.Font = new System.Drawing.Font(base.Font.FontFamily, fontSize, base.Font.Style);
+                // The font fitted before is disposed once replaced; a font set by the caller is left.
+                if (previousFont == mFittedFont && previousFont != base.Font) previousFont.Dispose();
+                mFittedFont = base.Font;
                 ResumeLayout(false);
             }
         }
