@@ -7,6 +7,7 @@ namespace Bravorio.Utilities.RemotePC
     public class API_Error
     {
         private const int FORMAT_MESSAGE_FROM_SYSTEM = 0x1000;
+        private const int FORMAT_MESSAGE_IGNORE_INSERTS = 0x200;
 
         [DllImport("kernel32", SetLastError = true)]
         private static extern uint
@@ -30,7 +31,7 @@ namespace Bravorio.Utilities.RemotePC
             // Retrieve the system error message for the last-error code
             var message = new StringBuilder(512);
 
-            uint ret = FormatMessage(FORMAT_MESSAGE_FROM_SYSTEM, IntPtr.Zero,
+            uint ret = FormatMessage(FORMAT_MESSAGE_FROM_SYSTEM | FORMAT_MESSAGE_IGNORE_INSERTS, IntPtr.Zero,
                 ApiErrNumber, 0, message, (uint)message.Capacity, IntPtr.Zero);
 
             // FormatMessage returns 0 when it has no message for the code, and the result is then
