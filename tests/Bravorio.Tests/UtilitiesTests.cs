@@ -1,10 +1,12 @@
 using System;
 using System.Data;
+using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using Bravorio.Utilities;
 using Bravorio.Utilities.ByteConverter;
+using Bravorio.Utilities.Controls;
 using Bravorio.Utilities.Csv;
 using Bravorio.Utilities.RemotePC;
 using Xunit;
@@ -23,6 +25,8 @@ namespace Bravorio.Tests
             values.EnableZeroValues = values.EnableDuplicatedValues = true;
             Assert.Equal(new[] { 0, 1, 2, 3, 3, 5 }, values.GetSortedValues());
             Assert.Equal("CA", new string(new IntegerValues { Values = "3;1" }.GetValuesAsChar()));
+            // An entry of a dash alone passes validation and holds no value.
+            Assert.Equal(new[] { 1, 4 }, new IntegerValues { Values = "1;-;4" }.GetValues());
         }
 
         [Fact]
@@ -75,7 +79,7 @@ namespace Bravorio.Tests
             CsvWriter.DataTableToCsv(table, false, file, CsvSettings.sDefault);
             CsvWriter.DataTableToCsv(table, true, file, CsvSettings.sDefault);
             string rows = "\"Device;Name\";Node" + Environment.NewLine + "\"x;y\";3" + Environment.NewLine;
-            Assert.Equal(rows + rows, File.ReadAllText(file));
+            Assert.Equal(rows + "\"x;y\";3" + Environment.NewLine, File.ReadAllText(file));
             File.Delete(file);
             Assert.Throws<ArgumentNullException>(() => CsvWriter.DataTableToCsv(table, false, "", CsvSettings.sDefault));
         }
@@ -102,6 +106,20 @@ namespace Bravorio.Tests
         {
             Assert.Equal("No such file or directory (2)", API_Error.GetAPIErrorMessageDescription(2));
             Assert.Equal("none", API_Error.GetAPIErrorMessageDescription(100000));
+        }
+
+        [Fact]
+        public void AutoSizeableLabelShrinksOnlyUntilTheTextFits()
+        {
+            using (var form = new Form())
+            {
+                var control = new AutoSizeableLabelControl { Size = new Size(360, 20) };
+                form.Controls.Add(control);
+                // Three lines are taller than the client; they fit the width at the first size
+                // tried, two thirds of the client height in points.
+                control.Text = "1099" + Environment.NewLine + "Muster Hans" + Environment.NewLine + "SUI";
+                Assert.Equal(40 / 3.0, control.Controls[0].Font.Size, 2);
+            }
         }
 
         [Fact]
