@@ -6,6 +6,7 @@ namespace Bravorio.Communication.CommServiceManager
   internal class SingleInstance : IDisposable
   {
     private Mutex mMutex;
+    private bool mOwned;
 
     /// <summary>
     /// Every process given the same GUID opens the same named mutex.
@@ -25,13 +26,18 @@ namespace Bravorio.Communication.CommServiceManager
         // A return value indicating whether the
         // current instance owns the mutex. We quit
         // immediately if the method returns false.
-        return !mMutex.WaitOne(10, true);
+        mOwned = mMutex.WaitOne(10, true);
+        return !mOwned;
       }
     }
 
     public void Dispose()
     {
-      mMutex.ReleaseMutex();
+      // Only the owner may release the mutex; an instance that did not get it just closes it.
+      if (mOwned)
+      {
+        mMutex.ReleaseMutex();
+      }
       mMutex.Close();
     }
   }

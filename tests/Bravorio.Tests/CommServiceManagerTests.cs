@@ -110,10 +110,18 @@ namespace Bravorio.Tests
             {
                 Assert.False(first.IsRunning);
                 bool secondRunning = false;
-                var thread = new Thread(() => secondRunning = new SingleInstance(guid).IsRunning);
+                Exception disposeError = null;
+                var thread = new Thread(() =>
+                {
+                    var second = new SingleInstance(guid);
+                    secondRunning = second.IsRunning;
+                    // the instance that did not get the mutex is disposed without error
+                    disposeError = Record.Exception(() => second.Dispose());
+                });
                 thread.Start();
                 thread.Join();
                 Assert.True(secondRunning);
+                Assert.Null(disposeError);
             }
         }
     }
