@@ -34,6 +34,12 @@ namespace Bravorio.Communication.CommServiceManager
         /// state.
         /// </summary>
         private ServiceControllerStatus mServiceStatus;
+        /// <summary>
+        /// Made once each on first use, as every GetHicon call makes a native icon handle that is
+        /// never freed.
+        /// </summary>
+        private Icon mIconRunning;
+        private Icon mIconStopped;
 
         #region Controls definitions
 
@@ -181,14 +187,14 @@ namespace Bravorio.Communication.CommServiceManager
             switch (status)
             {
                 case ServiceControllerStatus.Running:
-                    mNotifyIcon.Icon = Icon.FromHandle(Resources.ServiceRunning_16.GetHicon());
+                    mNotifyIcon.Icon = mIconRunning ?? (mIconRunning = Icon.FromHandle(Resources.ServiceRunning_16.GetHicon()));
                     break;
                 case ServiceControllerStatus.Paused:
                     mNotifyIcon.Icon = IconHelper.ConvertBitmapToIcon(Bravorio.Communication.CommServiceManager.Properties.Resources.ServicePaused_128,
                         16, 16, InterpolationMode.HighQualityBicubic);
                     break;
                 case ServiceControllerStatus.Stopped:
-                    mNotifyIcon.Icon = Icon.FromHandle(Resources.ServiceStopped_16.GetHicon());
+                    mNotifyIcon.Icon = mIconStopped ?? (mIconStopped = Icon.FromHandle(Resources.ServiceStopped_16.GetHicon()));
                     break;
             }
         }
