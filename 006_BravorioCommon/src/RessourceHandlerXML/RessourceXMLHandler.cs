@@ -25,7 +25,7 @@ namespace Bravorio.Common.RessourceHandlerXML
         {
             List<BravorioElementType> elementsOfType = new List<BravorioElementType>();
 
-            elementsOfType.AddRange(RessourceBody.BravorioElement.Where(x => x.Type.Equals(type)));
+            elementsOfType.AddRange(RessourceBody.BravorioElement.Where(x => string.Equals(x.Type, type)));
 
             return elementsOfType;
         }
@@ -51,9 +51,15 @@ namespace Bravorio.Common.RessourceHandlerXML
             // entities.
             XmlReaderSettings settings = new XmlReaderSettings { DtdProcessing = DtdProcessing.Prohibit, XmlResolver = null };
             XmlReader xmlReader = XmlReader.Create(fileStream, settings);
-            RessourceBody = (BravorioBody)xmlSerializer.Deserialize(xmlReader);
-            xmlReader.Close();
-            fileStream.Close();
+            try
+            {
+                RessourceBody = (BravorioBody)xmlSerializer.Deserialize(xmlReader);
+            }
+            finally
+            {
+                xmlReader.Close();
+                fileStream.Close();
+            }
             // A copy is returned, so changes the caller makes to the list do not change the cached
             // body.
             return new List<BravorioElementType>(RessourceBody.BravorioElement);
