@@ -466,6 +466,14 @@ namespace Bravorio.Communication.LonDriverModule
                     break;
             }
 
+            // a file of another type leaves no data to send
+            if (mResourceData == null)
+            {
+                LoaderStatus.Status = LoaderStatusType.Failed;
+                this.FireStatusChanged();
+                return;
+            }
+
             // compression of the data read
             ExpandedLength = (uint)mResourceData.Length;
             switch (this.CompressionMethod)

@@ -177,9 +177,12 @@ namespace Bravorio.Tests
         }
 
         [Fact]
-        public void NewLoaderEndsFailedForAMissingFile()
+        public void NewLoaderEndsFailedForAMissingFileOrOneOfAnotherType()
         {
             Assert.Equal(LoaderStatusType.Failed, mRig.Load(mRig.Hex + ".missing", 0, 0).Last().Status);
+            string other = Path.ChangeExtension(mRig.Hex, ".s19");
+            File.Copy(mRig.Hex, other, true);
+            Assert.Equal(LoaderStatusType.Failed, mRig.Load(other, 0, 0).Last().Status);
         }
 
         /// <summary>
