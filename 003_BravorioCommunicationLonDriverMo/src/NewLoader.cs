@@ -466,7 +466,7 @@ namespace Bravorio.Communication.LonDriverModule
                     break;
             }
 
-            // a file of another type leaves no data to send
+            // a file of another type, or a flash file with a corrupt line, leaves no data to send
             if (mResourceData == null)
             {
                 LoaderStatus.Status = LoaderStatusType.Failed;
@@ -734,7 +734,8 @@ namespace Bravorio.Communication.LonDriverModule
                     ByteBuffer data = new ByteBuffer(BinaryConversions.HexStringToBytes(line.Trim().Substring(2), false, ' '), true);
 
                     //Verify line integrity
-                    CheckSRecLine(data);
+                    if (!CheckSRecLine(data))
+                        return null;
 
                     // An S3 byte count includes the 4 address bytes and the checksum byte. For
                     // example, a count of 0x15 (21) gives 16 data bytes.

@@ -43,6 +43,8 @@ namespace Bravorio.Tests
             var loader = (NewLoader)Create(DownloadObjectType.IOlight);
             Assert.Equal(new byte[] { 1, 2, 3, 4, 0, 0, 0, 0, 0xAA, 0xBB },
                 Read(loader.ReadFlashFile, ".flash", "S0030000FC", "S3090000010001020304EB", "S30700000108AABB8A", "S70500000000FA").ToByteArray());
+            // a wrong checksum rejects the file
+            Assert.Null(Read(loader.ReadFlashFile, ".flash", "S3090000010001020304EC"));
         }
 
         private static ByteBuffer Read(Func<string, ByteBuffer> reader, string extension, params string[] lines)
