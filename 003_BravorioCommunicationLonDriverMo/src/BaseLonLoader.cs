@@ -141,7 +141,8 @@ namespace Bravorio.Communication.LonDriverModule
 
         /// <summary>
         /// Waits up to 2000 ms for the thread to finish after the abort, then aborts the thread
-        /// outright.
+        /// outright; called on the loader thread itself, by a handler of its final status, it
+        /// does neither.
         /// </summary>
         public virtual void Dispose()
         {
@@ -149,7 +150,7 @@ namespace Bravorio.Communication.LonDriverModule
             {
                 abortLoad();
             }
-            if ((mLoaderThread != null) && (mLoaderThread.IsAlive))
+            if ((mLoaderThread != null) && (mLoaderThread.IsAlive) && (mLoaderThread != Thread.CurrentThread))
             {
                 if (!(mLoaderThread.Join(2000)))
                 {

@@ -187,7 +187,8 @@ namespace Bravorio.Tests
 
         /// <summary>
         /// 512 blocks take the loader over 7 s, so the abort comes while they go out. The driver drops
-        /// the loader as it sends its final status, so it reports ready again.
+        /// the loader as it sends its final status, so it reports ready again and passes a node's
+        /// answer on at once.
         /// </summary>
         [Fact]
         public void AbortedNewLoaderDownloadEndsAbortedAndLeavesTheDriverReady()
@@ -207,6 +208,11 @@ namespace Bravorio.Tests
                 mRig.Send(LonRig.DriverID, "DriverStatus", "");
                 return mRig.Next(x => x.Command == "DriverStatus").Parameter == "StatusReady";
             }, 5000));
+            string device = mRig.Lon.DeviceListBySubnetNode[256 + 5].ID;
+            DateTime sent = DateTime.UtcNow;
+            mRig.Send(device, "RCICommand", RCILibrary.GetInstance().CreateRCICommand(91, true, false).SerializeToCSString());
+            mRig.Next(x => x.Command == "RCICommand" && x.LogicalSource == device);
+            Assert.True(DateTime.UtcNow - sent < TimeSpan.FromSeconds(1));
         }
 
         /// <summary>
