@@ -863,7 +863,8 @@ namespace Bravorio.Communication.LonDriverModule
         #endregion
 
         /// <summary>
-        /// Disposes the loader and aborts the download threads that do not finish in time.
+        /// Disposes the loader and aborts the download threads that do not finish in time, then
+        /// closes their wait handles and the master's.
         /// </summary>
         public override void Dispose()
         {
@@ -876,7 +877,10 @@ namespace Bravorio.Communication.LonDriverModule
                 {
                     syncObject.NodeThread.Abort();
                 }
+                syncObject.MasterThreadEvent.Close();
+                syncObject.MessageReceivedEvent.Close();
             }
+            TaskFinishedEvent.Close();
             
             
         }
