@@ -381,8 +381,8 @@ namespace Bravorio.Communication.LonDriverModule
                 // if nothing was received yet, send the message and wait for reply
                 if (syncObject.MessageQueue.Count == 0)
                 {
-                    syncObject.Comm.SendLonMessage(message.Data.ToArray(), syncObject.Node, 2, false);
                     syncObject.MessageReceivedEvent.Reset();
+                    syncObject.Comm.SendLonMessage(message.Data.ToArray(), syncObject.Node, 2, false);
                     // The 8 s timeout bounds each wait. On timeout the loop goes round and resends
                     // the command, and it retries until a match arrives or the download is
                     // aborted.
