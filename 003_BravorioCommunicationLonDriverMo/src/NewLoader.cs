@@ -813,7 +813,7 @@ namespace Bravorio.Communication.LonDriverModule
                     // later data addresses start at 0x10000 plus the record offset.
                     seg = (ulong)data.ReadCardinal() * 0x10000;
                 }
-                else if (type == 0 && count > 1) // data types
+                else if (type == 0 && count > 0) // data types
                 {
                     actualAddr = seg + adr;
                     if (first)
