@@ -797,6 +797,8 @@ namespace Bravorio.Communication.LonDriverModule
                 // The leading ':' is stripped before the hex is converted, so the buffer holds
                 // only the record bytes.
                 string line = lineAll.Trim().TrimStart(new char[] { ':' });
+                if (line.Length == 0)
+                    continue;
                 ByteBuffer data = new ByteBuffer(BinaryConversions.HexStringToBytes(line, false, ' '), true);
 
                 //Verify line integrity

@@ -32,6 +32,8 @@ namespace Bravorio.Tests
             var loader = (NewLoader)Create(DownloadObjectType.IOlight);
             Assert.Equal(new byte[] { 1, 2, 3, 4, 0xAA, 0xBB },
                 Read(loader.ReadIntelHexFile, ".hex", ":020000040001F9", ":0400000001020304F2", ":02000400AABB95", ":00000001FF").ToByteArray());
+            // a blank line is passed over
+            Assert.Equal(new byte[] { 1, 2, 3, 4 }, Read(loader.ReadIntelHexFile, ".hex", ":0400000001020304F2", "", ":00000001FF").ToByteArray());
             // a gap and a wrong checksum each reject the file
             Assert.Null(Read(loader.ReadIntelHexFile, ".hex", ":0400000001020304F2", ":02000500AABB94"));
             Assert.Null(Read(loader.ReadIntelHexFile, ".hex", ":0400000001020304F3"));
