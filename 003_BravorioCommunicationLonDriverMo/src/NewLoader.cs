@@ -381,8 +381,8 @@ namespace Bravorio.Communication.LonDriverModule
                 // if nothing was received yet, send the message and wait for reply
                 if (syncObject.MessageQueue.Count == 0)
                 {
-                    syncObject.Comm.SendLonMessage(message.Data.ToArray(), syncObject.Node, 2, false);
                     syncObject.MessageReceivedEvent.Reset();
+                    syncObject.Comm.SendLonMessage(message.Data.ToArray(), syncObject.Node, 2, false);
                     // The 8 s timeout bounds each wait. On timeout the loop goes round and resends
                     // the command, and it retries until a match arrives or the download is
                     // aborted.
@@ -464,6 +464,14 @@ namespace Bravorio.Communication.LonDriverModule
                         return;
                     }
                     break;
+            }
+
+            // a file of another type, or a flash file with a corrupt line, leaves no data to send
+            if (mResourceData == null)
+            {
+                LoaderStatus.Status = LoaderStatusType.Failed;
+                this.FireStatusChanged();
+                return;
             }
 
             // compression of the data read
@@ -726,7 +734,8 @@ namespace Bravorio.Communication.LonDriverModule
                     ByteBuffer data = new ByteBuffer(BinaryConversions.HexStringToBytes(line.Trim().Substring(2), false, ' '), true);
 
                     //Verify line integrity
-                    CheckSRecLine(data);
+                    if (!CheckSRecLine(data))
+                        return null;
 
                     // An S3 byte count includes the 4 address bytes and the checksum byte. For
                     // example, a count of 0x15 (21) gives 16 data bytes.
@@ -788,6 +797,8 @@ namespace Bravorio.Communication.LonDriverModule
                 // The leading ':' is stripped before the hex is converted, so the buffer holds
                 // only the record bytes.
                 string line = lineAll.Trim().TrimStart(new char[] { ':' });
+                if (line.Length == 0)
+                    continue;
                 ByteBuffer data = new ByteBuffer(BinaryConversions.HexStringToBytes(line, false, ' '), true);
 
                 //Verify line integrity
@@ -804,7 +815,7 @@ namespace Bravorio.Communication.LonDriverModule
                     // later data addresses start at 0x10000 plus the record offset.
                     seg = (ulong)data.ReadCardinal() * 0x10000;
                 }
-                else if (type == 0 && count > 1) // data types
+                else if (type == 0 && count > 0) // data types
                 {
                     actualAddr = seg + adr;
                     if (first)
@@ -854,7 +865,8 @@ namespace Bravorio.Communication.LonDriverModule
         #endregion
 
         /// <summary>
-        /// Disposes the loader and aborts the download threads that do not finish in time.
+        /// Disposes the loader and aborts the download threads that do not finish in time, then
+        /// closes their wait handles and the master's.
         /// </summary>
         public override void Dispose()
         {
@@ -867,7 +879,10 @@ namespace Bravorio.Communication.LonDriverModule
                 {
                     syncObject.NodeThread.Abort();
                 }
+                syncObject.MasterThreadEvent.Close();
+                syncObject.MessageReceivedEvent.Close();
             }
+            TaskFinishedEvent.Close();
             
             
         }
