@@ -39,13 +39,18 @@ namespace Bravorio.Communication.CommService {
       }
 
       public void StopCmdLogger() {
-         mStreamWriter.Close();
+         if (mStreamWriter != null) {
+            mStreamWriter.Close();
+         }
       }
 
       public void AddCommand(byte[] stream) {
          try {
             AdjustFileBeforeAppend(stream);
-            mStreamWriter.WriteLine(string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0};{1}", sLogEntry, Encoding.ASCII.GetString(stream)));
+            // the file that failed to open is not written until the next rollover opens it
+            if (mStreamWriter != null) {
+               mStreamWriter.WriteLine(string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0};{1}", sLogEntry, Encoding.ASCII.GetString(stream)));
+            }
             sLogEntry += 1;
          } catch (IOException) {
             if (sLog.IsErrorEnabled) {

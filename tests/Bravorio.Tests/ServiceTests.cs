@@ -223,5 +223,23 @@ namespace Bravorio.Tests
                 Directory.Delete(folder, true);
             }
         }
+
+        [Fact]
+        public void CommandLoggerWhoseFileCannotBeOpenedDropsCommands()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "cmdlog-" + Guid.NewGuid().ToString("N"));
+            // a folder in the log file's place
+            Directory.CreateDirectory(Path.Combine(folder, Settings.Default.LogFileName));
+            try
+            {
+                var logger = new CommandLogger(folder, false);
+                logger.AddCommand(System.Text.Encoding.ASCII.GetBytes("dropped"));
+                logger.StopCmdLogger();
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
+            }
+        }
     }
 }
