@@ -36,6 +36,8 @@ namespace Bravorio.Communication.CommService {
             props["port"] = Settings.Default.RemotePort;
             props["name"] = "RemoteServer";
             props["exclusiveAddressUse"] = false;
+            // only the tray manager on this machine reads and sets the service's data
+            props["rejectRemoteRequests"] = true;
             sTcpChannel = new TcpChannel(props, null, serverProvider);
 
             ChannelServices.RegisterChannel(sTcpChannel, false);
@@ -49,7 +51,7 @@ namespace Bravorio.Communication.CommService {
 
          } finally {
              if (remoteRef != null) {
-                RemotingServices.Unmarshal(remoteRef);
+                RemotingServices.Disconnect(sRemoteServer);
              }
             if (sTcpChannel != null) {
                ChannelServices.UnregisterChannel(sTcpChannel);

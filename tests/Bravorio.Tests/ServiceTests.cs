@@ -3,10 +3,13 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Net.NetworkInformation;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Runtime.Remoting;
 using System.Runtime.Remoting.Channels;
 using System.Runtime.Remoting.Channels.Tcp;
+using System.ServiceProcess;
 using Bravorio.Communication.Common;
 using Bravorio.Communication.CommService;
 using Bravorio.Communication.CommService.Contracts;
@@ -240,6 +243,37 @@ namespace Bravorio.Tests
             {
                 Directory.Delete(folder, true);
             }
+        }
+    }
+
+    /// <summary>
+    /// The service's Main as mono-service runs it, with its own RemoteServer published by Remoting.
+    /// </summary>
+    public class ServiceMainTests
+    {
+        [Fact]
+        public void RemotingAcceptsConnectionsFromThisMachineOnly()
+        {
+            object oldPort = Settings.Default["RemotePort"];
+            int port = ServiceFixture.FreePort();
+            Settings.Default["RemotePort"] = port;
+            IPEndPoint[] listeners = null;
+            // mono-service runs the service through this hook of ServiceBase.Run
+            FieldInfo hook = typeof(ServiceBase).GetField("RunService", BindingFlags.NonPublic | BindingFlags.Static);
+            Action<ServiceBase[]> run = services => listeners = IPGlobalProperties.GetIPGlobalProperties()
+                .GetActiveTcpListeners().Where(e => e.Port == port).ToArray();
+            hook.SetValue(null, Delegate.CreateDelegate(hook.FieldType, run.Target, run.Method));
+            try
+            {
+                typeof(Service).Assembly.EntryPoint.Invoke(null, null);
+            }
+            finally
+            {
+                hook.SetValue(null, null);
+                Settings.Default["RemotePort"] = oldPort;
+            }
+            Assert.NotEmpty(listeners);
+            Assert.All(listeners, e => Assert.True(IPAddress.IsLoopback(e.Address), e.ToString()));
         }
     }
 }
