@@ -41,7 +41,11 @@ namespace Bravorio.Communication.CommService {
                   mDriverList.Add(driver);
                }
             }
-            catch { }
+            catch (Exception ex) {
+               if (sLog.IsErrorEnabled) {
+                  sLog.ErrorFormat("Exception when creating driver '{0}'.\r\nException: '{1}'", type.FullName, (ex.InnerException ?? ex).Message);
+               }
+            }
          }
       }
 
@@ -50,13 +54,26 @@ namespace Bravorio.Communication.CommService {
          foreach (string file in files) {
             try {
                Assembly.LoadFile(file);
-            } catch { }
+            } catch (Exception ex) {
+               if (sLog.IsErrorEnabled) {
+                  sLog.ErrorFormat("Exception when loading driver module '{0}'.\r\nException: '{1}'", file, ex.Message);
+               }
+            }
          }
          Assembly[] myAssemblies = AppDomain.CurrentDomain.GetAssemblies();
          List<Type> myTypes = new List<Type>();
          foreach (Assembly myAssembly in myAssemblies) {
             if (myAssembly is System.Reflection.Emit.AssemblyBuilder) continue;
-            Type[] types = myAssembly.GetExportedTypes();
+            Type[] types;
+            try {
+               types = myAssembly.GetExportedTypes();
+            } catch (Exception ex) {
+               // a module whose dependency is missing loads, but its types do not
+               if (sLog.IsErrorEnabled) {
+                  sLog.ErrorFormat("Exception when reading the types of '{0}'.\r\nException: '{1}'", myAssembly.FullName, ex.Message);
+               }
+               continue;
+            }
             foreach (Type type in types) {
                if (typeof(IDriver).IsAssignableFrom(type) && !type.IsAbstract && !type.IsInterface) {
                   myTypes.Add(type);
