@@ -25,14 +25,15 @@ namespace Bravorio.Communication.LonDriverModule
 			public LonDevice Node;
 			public byte[] Command;
 			public byte SendType;
-			public AutoResetEvent Completed;
+			public ManualResetEventSlim Completed;
 
 			public Domain0Command(byte[] command, LonDevice node, byte sendType)
 			{
 				Node = node;
 				Command = command;
 				SendType = sendType;
-				Completed = new AutoResetEvent(false);
+				// A slim event takes no OS handle, so the commands need not be disposed.
+				Completed = new ManualResetEventSlim(false);
 			}
 		};
 	
@@ -121,8 +122,8 @@ namespace Bravorio.Communication.LonDriverModule
 		public delegate void LonMsgReceived(LonInterface sender, RemoteCommand remoteCommand);
 
 		/// <summary>
-		/// Raised on the receiver thread with no null check, so a handler must be attached before
-		/// the interface is opened or the first frame ends the receiver thread.
+		/// Raised on the receiver thread; a frame that arrives before a handler is attached is
+		/// dropped.
 		/// </summary>
 		public event LonMsgReceived mLonMessageReceived;
 
@@ -218,7 +219,7 @@ namespace Bravorio.Communication.LonDriverModule
 				// Domain0MsgCompleted for this command.
 				if (sendType == REQUEST || sendType == ACKNOWLEDGED)
 				{
-					command1.Completed.WaitOne();
+					command1.Completed.Wait();
 				}
 			}
 		}
@@ -319,7 +320,7 @@ namespace Bravorio.Communication.LonDriverModule
 						// The frame is passed on as space-separated hex text, for example "6D 01
 						// 00".
 						remoteCommand = new RemoteCommand(String.Empty, String.Empty, "Binary", BitConverter.ToString(binaryStream.ToArray()).Replace("-", " "), "SingleNode", "");
-						mLonMessageReceived(this, remoteCommand);
+						mLonMessageReceived?.Invoke(this, remoteCommand);
 						Marshal.FreeCoTaskMem(mBufPtr);
 					}
 					else
@@ -346,9 +347,14 @@ namespace Bravorio.Communication.LonDriverModule
 					// a race with SendDomain0Command.
 					if (Domain0MessageQueue.Count == 0)
 					{
-						// Resetting before the wait drops a stale signal, because the queue was
-						// just seen empty.
-						Domain0MsgPending.Reset();
+						// Resetting before the wait drops a stale signal. The queue is checked again
+						// under the lock, so the signal of a command enqueued since the first check
+						// is kept.
+						lock (Domain0MessageQueue)
+						{
+							if (Domain0MessageQueue.Count == 0)
+								Domain0MsgPending.Reset();
+						}
 						Domain0MsgPending.WaitOne();
 					}
 

@@ -42,7 +42,8 @@ namespace Bravorio.Tests
             File.WriteAllText(nodes, "interface LON1 1 126\n" +
                 "node LME 1 5 04A1B2C30001 123 LMEMain 2024-03-01T10:15\n" +
                 "node LME 1 6 04A1B2C30002 124 LMEMain 2024-03-02T11:00 drop=1 " + Descriptor + "\n" +
-                "node CU951 2 7 04A1B2C30003 201 CUMain 2023-11-20T08:00\n");
+                "node CU951 2 7 04A1B2C30003 201 CUMain 2023-11-20T08:00\n" +
+                "interface LON2 3 100\n");
             File.WriteAllText(Hex, ":10000000000102030405060708090A0B0C0D0E0F78\n:10001000101112131415161718191A1B1C1D1E1F68\n" +
                 ":10002000202122232425262728292A2B2C2D2E2F58\n:00000001FF\n");
             Environment.SetEnvironmentVariable("BRAVORIO_LON_NODES", nodes);
@@ -224,6 +225,20 @@ namespace Bravorio.Tests
             loaders[0].abortLoad();
 
             Assert.Equal(new[] { LoaderStatusType.Finished, LoaderStatusType.Aborted }, ends.GetConsumingEnumerable(new CancellationTokenSource(30000).Token).Take(2).OrderBy(x => x).ToArray());
+        }
+
+        [Fact]
+        public void InterfaceReceivesAfterAFrameThatCameBeforeItsHandler()
+        {
+            using (LonInterface lon = new LonInterface(1))
+            {
+                lon.SendLocalInterfaceMessage(new byte[] { 0x6A, 1 });
+                Thread.Sleep(200);
+                ManualResetEventSlim received = new ManualResetEventSlim();
+                lon.mLonMessageReceived += (sender, frame) => received.Set();
+                lon.SendLocalInterfaceMessage(new byte[] { 0x6A, 1 });
+                Assert.True(received.Wait(5000));
+            }
         }
 
         [Fact]
