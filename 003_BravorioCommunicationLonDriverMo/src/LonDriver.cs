@@ -241,12 +241,15 @@ namespace Bravorio.Communication.LonDriverModule
                                 {
                                     case "SingleNode":
                                         LonDevice dev;
-                                        if (!lonInterface.DeviceListByDeviceID.TryGetValue(remoteCommand.LogicalDestination, out dev))
+                                        if (!lonInterface.DeviceListByDeviceID.TryGetValue(remoteCommand.LogicalDestination, out dev) && components.GetLength(0) > 3)
                                         {
                                             byte n = 0;
                                             byte s = 0;
                                             int x1 = components[3].LastIndexOf('N');
                                             int x2 = components[3].LastIndexOf('S');
+                                            // a name other than "<neuron string> S<subnet> N<node>" gives no device
+                                            if (x2 < 1 || x1 < x2 + 2)
+                                                break;
                                             String enaString = components[3].Substring(0, x2 - 1);
 
 
@@ -398,9 +401,12 @@ namespace Bravorio.Communication.LonDriverModule
         /// <param name="e"></param>
         private void TimeSyncTimer_Elapsed(object sender, ElapsedEventArgs e)
         {
-            foreach (LonInterface netInterface in mLonInterfaces.Values)
+            lock (mLonInterfaces)
             {
-                netInterface.SendTimeSyncMessage();
+                foreach (LonInterface netInterface in mLonInterfaces.Values)
+                {
+                    netInterface.SendTimeSyncMessage();
+                }
             }
         }
 
@@ -508,11 +514,15 @@ namespace Bravorio.Communication.LonDriverModule
         /// </summary>
         public override void StopCommunication()
         {
-            foreach (LonInterface curDevice in mLonInterfaces.Values)
+            // the lock keeps the time-sync timer off the interfaces while they are disposed
+            lock (mLonInterfaces)
             {
-                curDevice.Dispose();
+                foreach (LonInterface curDevice in mLonInterfaces.Values)
+                {
+                    curDevice.Dispose();
+                }
+                mLonInterfaces.Clear();
             }
-            mLonInterfaces.Clear();
             mTimeSyncTimer.Stop();
         }
 
@@ -659,8 +669,8 @@ namespace Bravorio.Communication.LonDriverModule
                             {
                                 // set driverMode offline for sending over the buildin transceiver
                                 sender.SendModeOffBroadCast();
-                                sender.DeviceListBySubnetNode.Add(0xffff, curDevice);
-                                sender.DeviceListByDeviceID.Add(curDevice.ID, curDevice);
+                                sender.DeviceListBySubnetNode[0xffff] = curDevice;
+                                sender.DeviceListByDeviceID[curDevice.ID] = curDevice;
                             }
                         }
                     }

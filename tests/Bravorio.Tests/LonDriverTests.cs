@@ -227,6 +227,17 @@ namespace Bravorio.Tests
             Assert.Equal(new[] { LoaderStatusType.Finished, LoaderStatusType.Aborted }, ends.GetConsumingEnumerable(new CancellationTokenSource(30000).Token).Take(2).OrderBy(x => x).ToArray());
         }
 
+        /// <summary>
+        /// Names that hold no subnet and node: the interface itself and one the driver gives its own
+        /// domain-0 replies.
+        /// </summary>
+        [Fact]
+        public void SingleNodeCommandsToNamesWithoutSubnetAndNodeAreDropped()
+        {
+            foreach (string name in new[] { "", "\\Domain0 BinaryCommand" })
+                Assert.Null(Record.Exception(() => mRig.Send(LonRig.DriverID + "\\" + mRig.Lon.DeviceName + name, "RCICommand", "01")));
+        }
+
         [Fact]
         public void InterfaceReceivesAfterAFrameThatCameBeforeItsHandler()
         {
@@ -238,6 +249,24 @@ namespace Bravorio.Tests
                 lon.mLonMessageReceived += (sender, frame) => received.Set();
                 lon.SendLocalInterfaceMessage(new byte[] { 0x6A, 1 });
                 Assert.True(received.Wait(5000));
+            }
+        }
+
+        /// <summary>
+        /// An analyzer answers the ID query with subnet and node zero; from its 21st answer on the
+        /// driver takes it as the device 0xffff. The frames go straight to the driver's handler.
+        /// </summary>
+        [Fact]
+        public void AnalyzerKeepsAnsweringTheSearchAsOneDevice()
+        {
+            using (LonInterface analyzer = new LonInterface(1))
+            {
+                typeof(LonInterface).GetProperty("Searching").SetValue(analyzer, true);
+                string frame = "16 1D 00 00 0F 00 00 80 00 00 00 00 00 00 00 00 21 04 A1 B2 C3 00 09 41 4E 41 00 00 00 00 00";
+                for (int i = 0; i < 22; i++)
+                    typeof(LonDriver).GetMethod("curDevice_mLonMessageReceived", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(mRig.Driver, new object[] { analyzer, new RemoteCommand("", "", "Binary", frame) });
+
+                Assert.Equal("ANA S0 N0", analyzer.DeviceListBySubnetNode[0xffff].Name);
             }
         }
 
