@@ -1,5 +1,6 @@
 namespace Bravorio.Communication.LonDriverModule
 {
+    using System;
     using System.Collections.Generic;
     using System.IO;
     using System.Threading;
@@ -34,76 +35,86 @@ namespace Bravorio.Communication.LonDriverModule
             LoaderStatus.Status = LoaderStatusType.Initialisation;
             FireStatusChanged();
 
-            switch (ResourceType)
+            // A file that cannot be read or sent ends the load as Failed instead of ending the
+            // thread with the exception.
+            bool failed = false;
+            try
             {
-                case DownloadResourceType.File:
-                    // Only File resources are loaded; any other type leaves mResourceData null and
-                    // the next line throws.
-                    mResourceData = new ByteBuffer(File.ReadAllBytes(ResourceName));
-                    break;
-            }
+                switch (ResourceType)
+                {
+                    case DownloadResourceType.File:
+                        // Only File resources are loaded; any other type leaves mResourceData null and
+                        // the next line throws, which ends the load as Failed.
+                        mResourceData = new ByteBuffer(File.ReadAllBytes(ResourceName));
+                        break;
+                }
 
-            // Integer division drops a partial final block: a 1000-byte file gives 31 blocks (992
-            // bytes) and the last 8 bytes are not sent.
-            mBlockCount = mResourceData.Length / cBlockSize;
+                // A partial final block counts as a block: a 1000-byte file gives 32 blocks, the last
+                // one with 8 bytes.
+                mBlockCount = (mResourceData.Length + cBlockSize - 1) / cBlockSize;
 
-            ByteBuffer header = new ByteBuffer();
-            header.AppendChar((byte)'>');
-            header.AppendCardinal((ushort)2002);
-            header.AppendCardinal((ushort)(mBlockCount));
-            header.AppendStringASCII("pamela");
-
-            foreach (LonInterface lonInterface in DownloadTargets.Keys)
-            {
-                lonInterface.SendBroadcast(header.Data.ToArray(), 0);
-            }
-            // The header goes out twice, 6 seconds apart, presumably so receivers that missed the
-            // first copy still start.
-            Thread.Sleep(6000);
-            foreach (LonInterface lonInterface in DownloadTargets.Keys)
-            {
-                lonInterface.SendBroadcast(header.Data.ToArray(), 0);
-            }
-
-            LoaderStatus.Status = LoaderStatusType.FirmwareDownload;
-            FireStatusChanged();
-
-            int progress = 0;
-            for (ushort blockNumber = 0; (blockNumber < mBlockCount) && !mAborted; blockNumber++)
-            {
-                ByteBuffer dataMessage = new ByteBuffer();
-                dataMessage.AppendChar((byte)'>');
-                dataMessage.AppendCardinal((ushort)2003);
-                dataMessage.AppendCardinal(blockNumber);
-                dataMessage.AppendData(mResourceData.ReadData(cBlockSize));
+                ByteBuffer header = new ByteBuffer();
+                header.AppendChar((byte)'>');
+                header.AppendCardinal((ushort)2002);
+                header.AppendCardinal((ushort)(mBlockCount));
+                header.AppendStringASCII("pamela");
 
                 foreach (LonInterface lonInterface in DownloadTargets.Keys)
                 {
-                    lonInterface.SendBroadcast(dataMessage.Data.ToArray(), 0);
+                    lonInterface.SendBroadcast(header.Data.ToArray(), 0);
                 }
-
-                // Example: block 15 of 31 gives 16*100/31 = 51%; an event fires only when the
-                // whole percentage changes.
-                LoaderStatus.Progress = ((blockNumber + 1) * 100) / mBlockCount;
-                if (LoaderStatus.Progress != progress)
+                // The header goes out twice, 6 seconds apart, presumably so receivers that missed the
+                // first copy still start.
+                Thread.Sleep(6000);
+                foreach (LonInterface lonInterface in DownloadTargets.Keys)
                 {
-                    FireStatusChanged();
-                    progress = LoaderStatus.Progress;
+                    lonInterface.SendBroadcast(header.Data.ToArray(), 0);
                 }
 
-                // Paces broadcasts at about one block per 30 ms, since nothing acknowledges them.
-                System.Threading.Thread.Sleep(30);
-            }
+                LoaderStatus.Status = LoaderStatusType.FirmwareDownload;
+                FireStatusChanged();
 
-            ByteBuffer footer = new ByteBuffer();
-            footer.AppendChar((byte)'>');
-            footer.AppendCardinal((ushort)2004);
-            foreach (LonInterface lonInterface in DownloadTargets.Keys)
+                int progress = 0;
+                for (ushort blockNumber = 0; (blockNumber < mBlockCount) && !mAborted; blockNumber++)
+                {
+                    ByteBuffer dataMessage = new ByteBuffer();
+                    dataMessage.AppendChar((byte)'>');
+                    dataMessage.AppendCardinal((ushort)2003);
+                    dataMessage.AppendCardinal(blockNumber);
+                    dataMessage.AppendData(mResourceData.ReadData(cBlockSize));
+
+                    foreach (LonInterface lonInterface in DownloadTargets.Keys)
+                    {
+                        lonInterface.SendBroadcast(dataMessage.Data.ToArray(), 0);
+                    }
+
+                    // Example: block 15 of 31 gives 16*100/31 = 51%; an event fires only when the
+                    // whole percentage changes.
+                    LoaderStatus.Progress = ((blockNumber + 1) * 100) / mBlockCount;
+                    if (LoaderStatus.Progress != progress)
+                    {
+                        FireStatusChanged();
+                        progress = LoaderStatus.Progress;
+                    }
+
+                    // Paces broadcasts at about one block per 30 ms, since nothing acknowledges them.
+                    System.Threading.Thread.Sleep(30);
+                }
+
+                ByteBuffer footer = new ByteBuffer();
+                footer.AppendChar((byte)'>');
+                footer.AppendCardinal((ushort)2004);
+                foreach (LonInterface lonInterface in DownloadTargets.Keys)
+                {
+                    lonInterface.SendBroadcast(footer.Data.ToArray(), 0);
+                }
+            }
+            catch (Exception)
             {
-                lonInterface.SendBroadcast(footer.Data.ToArray(), 0);
+                failed = true;
             }
 
-            LoaderStatus.Status = mAborted ? LoaderStatusType.Aborted : LoaderStatusType.Done;
+            LoaderStatus.Status = failed ? LoaderStatusType.Failed : mAborted ? LoaderStatusType.Aborted : LoaderStatusType.Done;
             FireStatusChanged();
 
             if (mAborted)

@@ -9,6 +9,7 @@ using System.Reflection;
 using System.Text;
 using System.Threading;
 using System.Xml.Serialization;
+using Bravorio.Common;
 using Bravorio.Communication.Common;
 using Bravorio.Communication.CommService.Contracts;
 using Bravorio.Communication.LonDriverModule;
@@ -225,6 +226,48 @@ namespace Bravorio.Tests
             loaders[0].abortLoad();
 
             Assert.Equal(new[] { LoaderStatusType.Finished, LoaderStatusType.Aborted }, ends.GetConsumingEnumerable(new CancellationTokenSource(30000).Token).Take(2).OrderBy(x => x).ToArray());
+        }
+
+        /// <summary>
+        /// The hex file is 144 bytes: four full blocks and one of 16 bytes. The stand-in reports every
+        /// broadcast with its message, so the blocks are read off their completions.
+        /// </summary>
+        [Fact]
+        public void BroadcastLoaderSendsTheWholeFileWithItsPartialLastBlock()
+        {
+            List<byte> sent = new List<byte>();
+            ManualResetEventSlim footer = new ManualResetEventSlim();
+            LonInterface.LonMsgReceived collect = (sender, frame) =>
+            {
+                byte[] d = BinaryConversions.HexStringToBytes(frame.Parameter);
+                if (d.Length > 18 && d[3] == 0x10 && d[16] == '>' && d[17] == 0x07 && d[18] == 0xD3)
+                    sent.AddRange(d.Skip(21));
+                if (d.Length > 18 && d[3] == 0x10 && d[16] == '>' && d[17] == 0x07 && d[18] == 0xD4)
+                    footer.Set();
+            };
+            mRig.Lon.mLonMessageReceived += collect;
+            new BroadcastLoader(new Dictionary<LonInterface, List<LonDevice>> { { mRig.Lon, new List<LonDevice>() } }, new LoaderDescriptor { ResourceName = mRig.Hex }, 3).startLoad();
+            Assert.True(footer.Wait(30000));
+            mRig.Lon.mLonMessageReceived -= collect;
+
+            Assert.Equal(File.ReadAllBytes(mRig.Hex), sent);
+        }
+
+        [Fact]
+        public void LoadersEndFailedForAMissingFileAndTheRomLoaderForAWrongChecksum()
+        {
+            string bad = Path.Combine(Path.GetTempPath(), "lon-bad.hex");
+            File.WriteAllText(bad, ":10000000000102030405060708090A0B0C0D0E0F77\n:00000001FF\n");
+            Dictionary<LonInterface, List<LonDevice>> targets = new Dictionary<LonInterface, List<LonDevice>> { { mRig.Lon, new List<LonDevice> { mRig.Lon.DeviceListBySubnetNode[256 + 5] } } };
+            BaseLonLoader[] loaders = { new BroadcastLoader(targets, new LoaderDescriptor { ResourceName = bad + ".missing" }, 4), new LonRomLoader(targets, new LoaderDescriptor { ResourceName = bad + ".missing" }, 5), new LonRomLoader(targets, new LoaderDescriptor { ResourceName = bad }, 6) };
+            BlockingCollection<LoaderStatusType> ends = new BlockingCollection<LoaderStatusType>();
+            foreach (BaseLonLoader loader in loaders)
+            {
+                loader.StatusChanged += (sender, status) => { if (string.IsNullOrEmpty(status.NeuronString) && status.Status >= LoaderStatusType.Finished) ends.Add(status.Status); };
+                loader.startLoad();
+            }
+
+            Assert.Equal(new[] { LoaderStatusType.Failed, LoaderStatusType.Failed, LoaderStatusType.Failed }, ends.GetConsumingEnumerable(new CancellationTokenSource(30000).Token).Take(3).ToArray());
         }
 
         /// <summary>
