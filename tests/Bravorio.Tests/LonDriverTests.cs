@@ -9,6 +9,7 @@ using System.Reflection;
 using System.Text;
 using System.Threading;
 using System.Xml.Serialization;
+using Bravorio.Common;
 using Bravorio.Communication.Common;
 using Bravorio.Communication.CommService.Contracts;
 using Bravorio.Communication.LonDriverModule;
@@ -42,7 +43,8 @@ namespace Bravorio.Tests
             File.WriteAllText(nodes, "interface LON1 1 126\n" +
                 "node LME 1 5 04A1B2C30001 123 LMEMain 2024-03-01T10:15\n" +
                 "node LME 1 6 04A1B2C30002 124 LMEMain 2024-03-02T11:00 drop=1 " + Descriptor + "\n" +
-                "node CU951 2 7 04A1B2C30003 201 CUMain 2023-11-20T08:00\n");
+                "node CU951 2 7 04A1B2C30003 201 CUMain 2023-11-20T08:00\n" +
+                "interface LON2 3 100\n");
             File.WriteAllText(Hex, ":10000000000102030405060708090A0B0C0D0E0F78\n:10001000101112131415161718191A1B1C1D1E1F68\n" +
                 ":10002000202122232425262728292A2B2C2D2E2F58\n:00000001FF\n");
             Environment.SetEnvironmentVariable("BRAVORIO_LON_NODES", nodes);
@@ -233,6 +235,91 @@ namespace Bravorio.Tests
             loaders[0].abortLoad();
 
             Assert.Equal(new[] { LoaderStatusType.Finished, LoaderStatusType.Aborted }, ends.GetConsumingEnumerable(new CancellationTokenSource(30000).Token).Take(2).OrderBy(x => x).ToArray());
+        }
+
+        /// <summary>
+        /// The hex file is 144 bytes: four full blocks and one of 16 bytes. The stand-in reports every
+        /// broadcast with its message, so the blocks are read off their completions.
+        /// </summary>
+        [Fact]
+        public void BroadcastLoaderSendsTheWholeFileWithItsPartialLastBlock()
+        {
+            List<byte> sent = new List<byte>();
+            ManualResetEventSlim footer = new ManualResetEventSlim();
+            LonInterface.LonMsgReceived collect = (sender, frame) =>
+            {
+                byte[] d = BinaryConversions.HexStringToBytes(frame.Parameter);
+                if (d.Length > 18 && d[3] == 0x10 && d[16] == '>' && d[17] == 0x07 && d[18] == 0xD3)
+                    sent.AddRange(d.Skip(21));
+                if (d.Length > 18 && d[3] == 0x10 && d[16] == '>' && d[17] == 0x07 && d[18] == 0xD4)
+                    footer.Set();
+            };
+            mRig.Lon.mLonMessageReceived += collect;
+            new BroadcastLoader(new Dictionary<LonInterface, List<LonDevice>> { { mRig.Lon, new List<LonDevice>() } }, new LoaderDescriptor { ResourceName = mRig.Hex }, 3).startLoad();
+            Assert.True(footer.Wait(30000));
+            mRig.Lon.mLonMessageReceived -= collect;
+
+            Assert.Equal(File.ReadAllBytes(mRig.Hex), sent);
+        }
+
+        [Fact]
+        public void LoadersEndFailedForAMissingFileAndTheRomLoaderForAWrongChecksum()
+        {
+            string bad = Path.Combine(Path.GetTempPath(), "lon-bad.hex");
+            File.WriteAllText(bad, ":10000000000102030405060708090A0B0C0D0E0F77\n:00000001FF\n");
+            Dictionary<LonInterface, List<LonDevice>> targets = new Dictionary<LonInterface, List<LonDevice>> { { mRig.Lon, new List<LonDevice> { mRig.Lon.DeviceListBySubnetNode[256 + 5] } } };
+            BaseLonLoader[] loaders = { new BroadcastLoader(targets, new LoaderDescriptor { ResourceName = bad + ".missing" }, 4), new LonRomLoader(targets, new LoaderDescriptor { ResourceName = bad + ".missing" }, 5), new LonRomLoader(targets, new LoaderDescriptor { ResourceName = bad }, 6) };
+            BlockingCollection<LoaderStatusType> ends = new BlockingCollection<LoaderStatusType>();
+            foreach (BaseLonLoader loader in loaders)
+            {
+                loader.StatusChanged += (sender, status) => { if (string.IsNullOrEmpty(status.NeuronString) && status.Status >= LoaderStatusType.Finished) ends.Add(status.Status); };
+                loader.startLoad();
+            }
+
+            Assert.Equal(new[] { LoaderStatusType.Failed, LoaderStatusType.Failed, LoaderStatusType.Failed }, ends.GetConsumingEnumerable(new CancellationTokenSource(30000).Token).Take(3).ToArray());
+        }
+
+        /// <summary>
+        /// Names that hold no subnet and node: the interface itself and one the driver gives its own
+        /// domain-0 replies.
+        /// </summary>
+        [Fact]
+        public void SingleNodeCommandsToNamesWithoutSubnetAndNodeAreDropped()
+        {
+            foreach (string name in new[] { "", "\\Domain0 BinaryCommand" })
+                Assert.Null(Record.Exception(() => mRig.Send(LonRig.DriverID + "\\" + mRig.Lon.DeviceName + name, "RCICommand", "01")));
+        }
+
+        [Fact]
+        public void InterfaceReceivesAfterAFrameThatCameBeforeItsHandler()
+        {
+            using (LonInterface lon = new LonInterface(1))
+            {
+                lon.SendLocalInterfaceMessage(new byte[] { 0x6A, 1 });
+                Thread.Sleep(200);
+                ManualResetEventSlim received = new ManualResetEventSlim();
+                lon.mLonMessageReceived += (sender, frame) => received.Set();
+                lon.SendLocalInterfaceMessage(new byte[] { 0x6A, 1 });
+                Assert.True(received.Wait(5000));
+            }
+        }
+
+        /// <summary>
+        /// An analyzer answers the ID query with subnet and node zero; from its 21st answer on the
+        /// driver takes it as the device 0xffff. The frames go straight to the driver's handler.
+        /// </summary>
+        [Fact]
+        public void AnalyzerKeepsAnsweringTheSearchAsOneDevice()
+        {
+            using (LonInterface analyzer = new LonInterface(1))
+            {
+                typeof(LonInterface).GetProperty("Searching").SetValue(analyzer, true);
+                string frame = "16 1D 00 00 0F 00 00 80 00 00 00 00 00 00 00 00 21 04 A1 B2 C3 00 09 41 4E 41 00 00 00 00 00";
+                for (int i = 0; i < 22; i++)
+                    typeof(LonDriver).GetMethod("curDevice_mLonMessageReceived", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(mRig.Driver, new object[] { analyzer, new RemoteCommand("", "", "Binary", frame) });
+
+                Assert.Equal("ANA S0 N0", analyzer.DeviceListBySubnetNode[0xffff].Name);
+            }
         }
 
         [Fact]
