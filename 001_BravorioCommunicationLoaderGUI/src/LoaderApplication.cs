@@ -638,11 +638,11 @@ namespace Bravorio.Communication.LoaderGUI
 
         /// <summary>
         /// Ignored while another download is still waiting for its descriptor response, or when no
-        /// device is given.
+        /// device or no version is given; an ignored download is only reported back unchanged.
         /// </summary>
         public void StartDownload(DownloadObject download, List<string> deviceList)
         {
-            if (DownloadInitPending == null && deviceList.Count > 0)
+            if (DownloadInitPending == null && deviceList.Count > 0 && download.CurrentVersion != null)
             {
                 DownloadDescriptor newDescriptor = new DownloadDescriptor();
                 DownloadInitPending = newDescriptor;
@@ -681,8 +681,8 @@ namespace Bravorio.Communication.LoaderGUI
                 foreach (String target in lod.DownloadTargets)
                 {
                     // Devices whose version descriptor is not compatible are marked failed and
-                    // removed from the descriptor before sending. The download is still sent even
-                    // if every device fails, with an empty target list.
+                    // removed from the descriptor before sending. If every device fails, nothing
+                    // is sent and the next request is accepted.
                     if (download.CurrentVersion.CheckCompatibility(new List<VersionComponent> { DeviceEntriesList[target].VersionDescriptor }))
                     {
                         newDescriptor.DownloadTargets.Add(DeviceEntriesList[target]);
@@ -698,9 +698,14 @@ namespace Bravorio.Communication.LoaderGUI
                 foreach (String device in failedDevices)
                     lod.DownloadTargets.Remove(device);
 
-                download.DownloadRunning = true;
+                download.DownloadRunning = lod.DownloadTargets.Count > 0;
                 FireLoaderProgressChangedEvent(download);
                 FireDeviceListChangedEvent();
+                if (!download.DownloadRunning)
+                {
+                    DownloadInitPending = null;
+                    return;
+                }
 
 
                 using (MemoryStream stream = new MemoryStream())
@@ -716,6 +721,11 @@ namespace Bravorio.Communication.LoaderGUI
                     (Encoding.GetEncoding("ISO-8859-1")).GetString(sabo);
                     mCommServiceConnection.Send(loaderDescriptorCmd);
                 }
+            }
+            else
+            {
+                // Reported back, so that the panel that asked shows no download running.
+                FireLoaderProgressChangedEvent(download);
             }
         }
 

@@ -120,6 +120,22 @@ namespace Bravorio.Tests
         }
 
         [Fact]
+        public void DownloadThatCannotBeSentLeavesTheNextAccepted()
+        {
+            LoaderDeviceNode cu = mFixture.Family("CU951").Values.Single();
+            var unfit = new DownloadObject { CurrentVersion = new VersionDescriptor { FileName = "x.hex" } };
+            unfit.CurrentVersion.RequiredProperties.Add("Name", "Other");
+            mFixture.App.StartDownload(unfit, new[] { cu.DeviceID }.ToList());
+            Assert.Equal(NodeStatusType.nsFailed, cu.NodeStatus);
+            Assert.False(unfit.DownloadRunning);
+            Assert.Null(mFixture.App.DownloadInitPending);
+
+            // no version chosen
+            mFixture.App.StartDownload(new DownloadObject(), new[] { cu.DeviceID }.ToList());
+            Assert.Null(mFixture.App.DownloadInitPending);
+        }
+
+        [Fact]
         public void DescriptorsReadTheSampleConfigAndWriteItBackTheSame()
         {
             string config = Path.Combine(LoaderFixture.ProgramData, "BRAVORIO AG", "Loader", "LoaderConfig.xml");
