@@ -85,9 +85,9 @@ namespace Bravorio.Communication.LoaderGUI
                             CompatibleVersionHistory.Add(vd);
                         }
                     }
-                    // First throws if no compatible entry is a Release, including when
-                    // VersionHistory is empty or the compatible list contains only Beta entries.
-                    NewestCompatibleVersion = CompatibleVersionHistory.First(x => x.ReleaseKind == VersionDescriptor.ReleaseTypeEnum.Release);
+                    // Null if no compatible entry is a Release, including when VersionHistory
+                    // is empty or the compatible list contains only Beta entries.
+                    NewestCompatibleVersion = CompatibleVersionHistory.FirstOrDefault(x => x.ReleaseKind == VersionDescriptor.ReleaseTypeEnum.Release);
                 }
                 else
                 {
@@ -140,7 +140,7 @@ namespace Bravorio.Communication.LoaderGUI
                     VersionHistory.Add(newVersDesc);
                 }
                 // An empty list only satisfies versions with no required properties, so with no
-                // NewestVersion this throws unless at least one Release entry has none.
+                // NewestVersion NewestCompatibleVersion stays null unless a Release entry has none.
                 UpdateCompatibleVersions(new List<Common.Version.VersionComponent>());
             }
             else

@@ -124,8 +124,12 @@ namespace Bravorio.Communication.LoaderGUI
                 CurrentDownloadObject.CurrentVersion = tmpAppDesc.NewestCompatibleVersion;
                 // If the newest compatible version is a beta and betas are hidden, its plain ID is
                 // not in the list and nothing is selected, though CurrentVersion is already set.
-                mComboBoxVersion.SelectedItem = CurrentDownloadObject.CurrentVersion.VersionID;
-                mMemoDescription.Text = CurrentDownloadObject.CurrentVersion.GetVersionDescription();
+                // With no newest compatible version nothing is selected and CurrentVersion is null.
+                if (CurrentDownloadObject.CurrentVersion != null)
+                {
+                    mComboBoxVersion.SelectedItem = CurrentDownloadObject.CurrentVersion.VersionID;
+                    mMemoDescription.Text = CurrentDownloadObject.CurrentVersion.GetVersionDescription();
+                }
 
                 isInitializing = false;
             }
@@ -193,14 +197,17 @@ namespace Bravorio.Communication.LoaderGUI
                                 }
                             }
 
+                            // Set here too, so that no other variant's version stays chosen when
+                            // this one has no newest compatible version.
+                            CurrentDownloadObject.CurrentVersion = newAppDescriptor.NewestCompatibleVersion;
                             if (newAppDescriptor.NewestCompatibleVersion != null)
                             {
                                 mComboBoxVersion.SelectedItem = newAppDescriptor.NewestCompatibleVersion.VersionID;
                             }
-                            else
+                            else if (mComboBoxVersion.Properties.Items.Count > 0)
                             {
-                                // Assumes at least one version passed the release and beta filter.
-                                // Otherwise index 0 is out of range for the empty list.
+                                // The first version that passed the release and beta filter; with
+                                // none, no version is chosen.
                                 mComboBoxVersion.SelectedIndex = 0;
                             }
                         }
@@ -238,6 +245,9 @@ namespace Bravorio.Communication.LoaderGUI
                             }
                         }
 
+                        // Set here too, so that no other sub-variant's version stays chosen when
+                        // this one has no newest compatible version.
+                        CurrentDownloadObject.CurrentVersion = newAppDescriptor.NewestCompatibleVersion;
                         if (newAppDescriptor.NewestCompatibleVersion != null)
                         {
                             mComboBoxVersion.SelectedItem = newAppDescriptor.NewestCompatibleVersion.VersionID;

@@ -493,8 +493,9 @@ namespace Bravorio.Communication.LoaderGUI
                                             dlo.CurrentVersion = dlo.AppDescriptorQueue[dlo.AppDescriptorQueue.Count - 1].NewestCompatibleVersion;
                                         }
                                     }
-                                    // Throws if CurrentVersion is still null at this point.
-                                    node.IsUpToDate = desc.DownloadObjects[0].CurrentVersion.VersionID.Equals(node.Version);
+                                    // A family with no newest compatible version has no CurrentVersion.
+                                    if (desc.DownloadObjects[0].CurrentVersion != null)
+                                        node.IsUpToDate = desc.DownloadObjects[0].CurrentVersion.VersionID.Equals(node.Version);
                                 }
 
 
@@ -800,7 +801,7 @@ namespace Bravorio.Communication.LoaderGUI
                             DownloadObject dla = descriptor.DownloadObjects[0];
                             if (descriptor.DownloadObjects.Any(x => x.ObjectID.Equals(componentName)))
                                 dla = descriptor.DownloadObjects.First(x => x.ObjectID.Equals(componentName));
-                            node.IsUpToDate = node.Version.Equals(dla.GetNewestVersionForNode(node).VersionID);
+                            node.IsUpToDate = node.Version.Equals(dla.GetNewestVersionForNode(node)?.VersionID);
                             node.Parent.IsUpToDate = node.Parent.Values.All(x => x.IsUpToDate);
                             node.Parent.Parent.IsUpToDate = node.Parent.Parent.Values.All(x => x.IsUpToDate);
                         }

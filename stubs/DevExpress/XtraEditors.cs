@@ -404,6 +404,11 @@ namespace DevExpress.XtraEditors.Repository
             mItems = owner.Items;
         }
 
+        public int Count
+        {
+            get { return mItems.Count; }
+        }
+
         public void Clear()
         {
             mItems.Clear();

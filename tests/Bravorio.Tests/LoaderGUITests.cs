@@ -8,6 +8,7 @@ using Bravorio.Common.RessourceHandlerXML;
 using Bravorio.Communication.Common;
 using Bravorio.Communication.LoaderGUI;
 using Bravorio.Communication.LonDriverModule;
+using DevExpress.XtraEditors;
 using RCICompiler.Contracts;
 using RCICompiler.Contracts.RCIClasses;
 using Xunit;
@@ -133,6 +134,37 @@ namespace Bravorio.Tests
             // no version chosen
             mFixture.App.StartDownload(new DownloadObject(), new[] { cu.DeviceID }.ToList());
             Assert.Null(mFixture.App.DownloadInitPending);
+        }
+
+        [Fact]
+        public void VariantWithNoCompatibleReleaseLoadsAndLeavesNoVersionChosen()
+        {
+            string config = Path.Combine(LoaderFixture.ProgramData, "BRAVORIO AG", "Loader", "LoaderConfig.xml");
+            string betas = Path.GetTempFileName();
+            File.WriteAllText(betas, File.ReadAllText(config).Replace("\"Release\"", "\"Beta\""));
+            var lme = new DeviceDescriptor();
+            lme.DeserializeFromRessourceXML(new RessourceXMLHandler(betas).ReadFromXML()[0]);
+            File.Delete(betas);
+            AppDescriptor beta = lme.DownloadObjects[0].ApplicationDescriptors[0];
+            Assert.Null(beta.NewestCompatibleVersion);
+            Assert.Equal(2, beta.CompatibleVersionHistory.Count);
+
+            var panel = new DownloadObjectPanel();
+            panel.SetDownloadObject(lme.DownloadObjects[0]);
+            Assert.Null(lme.DownloadObjects[0].CurrentVersion);
+
+            // as the second sub-variant, after one with a release
+            var release = new DeviceDescriptor();
+            release.DeserializeFromRessourceXML(new RessourceXMLHandler(config).ReadFromXML()[0]);
+            beta.ApplicationIdent = "Beta";
+            var variant = new AppDescriptor { ApplicationIdent = "Main", AdditionalFilter = ApplicationFilterType.Language };
+            variant.InnerAppDescriptors.AddRange(new[] { release.DownloadObjects[0].ApplicationDescriptors[0], beta });
+            var firmware = new DownloadObject();
+            firmware.ApplicationDescriptors.Add(variant);
+            panel.SetDownloadObject(firmware);
+            Assert.Equal("1.24", firmware.CurrentVersion.VersionID);
+            ((ComboBoxEdit)panel.Controls.Find("mComboBoxAdditionalFilter", true)[0]).SelectedIndex = 1;
+            Assert.Null(firmware.CurrentVersion);
         }
 
         [Fact]
