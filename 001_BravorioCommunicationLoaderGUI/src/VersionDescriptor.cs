@@ -70,16 +70,16 @@ namespace Bravorio.Communication.LoaderGUI
                     RequiredProperties.Add(se.Name, se.Value);
                 }
             }
-            // Environment variables are expanded before the file check below, so a path like
-            // %APPDATA%\x.bin resolves.
-            this.FileName = Environment.ExpandEnvironmentVariables(FileName);
+            // Environment variables are expanded for the file check below, so a path like
+            // %APPDATA%\x.bin resolves; FileName keeps them, so they are saved back as read.
+            string fileName = Environment.ExpandEnvironmentVariables(FileName);
 
             //Workaround: Read the creation date from the update file. Warning: No guarantee that this timestamp is preserved by TFS etc.!
-            if (string.IsNullOrEmpty(BuildDate) && System.IO.File.Exists(FileName))
+            if (string.IsNullOrEmpty(BuildDate) && System.IO.File.Exists(fileName))
             {
                 // Used only when no build date is stored; the time is formatted with the current
                 // culture.
-                BuildDate = System.IO.File.GetLastWriteTime(FileName).ToString();
+                BuildDate = System.IO.File.GetLastWriteTime(fileName).ToString();
             }
         }
 
@@ -92,7 +92,7 @@ namespace Bravorio.Communication.LoaderGUI
             List<BravorioElementType> tmp = new List<BravorioElementType>();
             tmp.Add(new BravorioElementType() { Name = "BuildDate", Type = "string", Value = BuildDate.ToString() });
             tmp.Add(new BravorioElementType() { Name = "VersionDescription", Type = "string", Value = VersionDescription });
-            // Writes the expanded path, so variables present at load time are not saved back.
+            // Writes the path as read, with its environment variables not expanded.
             tmp.Add(new BravorioElementType() { Name = "FileName", Type = "string", Value = FileName.ToString() });
             tmp.Add(new BravorioElementType() { Name = "ReleaseKind", Type = "string", Value = ReleaseKind.ToString() });
 

@@ -180,8 +180,8 @@ namespace Bravorio.Tests
             }).ToList();
             new RessourceXMLHandler(copy).WriteToXML(written);
 
-            // file names are written as read, with %PROGRAMDATA% expanded
-            Assert.Equal(File.ReadAllText(config), File.ReadAllText(copy).Replace(LoaderFixture.ProgramData, "%PROGRAMDATA%"));
+            // file names are written as read, with %PROGRAMDATA% not expanded
+            Assert.Equal(File.ReadAllText(config), File.ReadAllText(copy));
             File.Delete(copy);
         }
     }
