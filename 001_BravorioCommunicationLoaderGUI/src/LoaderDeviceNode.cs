@@ -151,7 +151,7 @@ namespace Bravorio.Communication.LoaderGUI
         /// <summary>
         /// Temp storage of the device descriptor when it comes back in bits
         /// </summary>
-        string DeviceDescriptorStringTemp = string.Empty;
+        List<byte> DeviceDescriptorBytesTemp = new List<byte>();
 
         //
         //  Process a descriptor message from the device
@@ -160,15 +160,16 @@ namespace Bravorio.Communication.LoaderGUI
         {
             bool ret = true;
             // Descriptors arrive in pieces, so each piece's bytes are appended until the device
-            // marks the message complete.
-            DeviceDescriptorStringTemp += new string(Encoding.UTF8.GetChars(descriptor.EnquiryAndAcknowledge.Data.ToArray()));
+            // marks the message complete, and are decoded together, so that a character split
+            // between two pieces stays whole.
+            DeviceDescriptorBytesTemp.AddRange(descriptor.EnquiryAndAcknowledge.Data);
             // JSON is parsed only once the final piece has arrived; partial text would not
             // deserialize.
             if (descriptor.EnquiryAndAcknowledge.Complete)
             {
                 try
                 {
-                    VersionDescriptor = Newtonsoft.Json.JsonConvert.DeserializeObject<VersionComponent>(DeviceDescriptorStringTemp);
+                    VersionDescriptor = Newtonsoft.Json.JsonConvert.DeserializeObject<VersionComponent>(Encoding.UTF8.GetString(DeviceDescriptorBytesTemp.ToArray()));
                 }
                 catch (Exception)
                 {
@@ -178,7 +179,7 @@ namespace Bravorio.Communication.LoaderGUI
                 }
                 // The buffer is cleared after success or failure alike, so the next descriptor
                 // never starts with leftover text.
-                DeviceDescriptorStringTemp = string.Empty;
+                DeviceDescriptorBytesTemp.Clear();
             }
 
             // Pieces that are not yet complete report true.

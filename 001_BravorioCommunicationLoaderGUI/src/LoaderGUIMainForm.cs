@@ -635,6 +635,7 @@ namespace Bravorio.Communication.LoaderGUI
                 case "TEG":
                     bitmap = Properties.Resources.TEG_32x32;
                     break;
+                case "XLon":
                 case "XLonUSB":
                     bitmap = Properties.Resources.XLon_32x32;
                     break;
