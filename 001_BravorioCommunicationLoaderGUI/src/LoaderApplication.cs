@@ -930,7 +930,7 @@ namespace Bravorio.Communication.LoaderGUI
             if (File.Exists(componentConfigPath))
             {
                 List<BravorioElementType> deviceList = new RessourceXMLHandler(componentConfigPath).ReadFromXML()
-                    .Where(x => x.Type.Equals(typeof(DeviceDescriptor).ToString())).ToList<BravorioElementType>();
+                    .Where(x => string.Equals(x.Type, typeof(DeviceDescriptor).ToString())).ToList<BravorioElementType>();
 
                 foreach (BravorioElementType el in deviceList)
                 {
