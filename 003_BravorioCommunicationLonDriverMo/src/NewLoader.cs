@@ -245,8 +245,9 @@ namespace Bravorio.Communication.LonDriverModule
             else
                 syncObject.Status = ThreadStatus.tsDownloadRejected;
 
-            // wait until all the targets connect, then the downloading starts
-            if (!NodeSyncObjects.Values.Any(x => x.Status == ThreadStatus.tsInit))
+            // wait until all the targets connect, then the downloading starts; a thread not yet
+            // started (tsIdle) has still to connect
+            if (!NodeSyncObjects.Values.Any(x => x.Status == ThreadStatus.tsIdle || x.Status == ThreadStatus.tsInit))
             {
                 TaskFinishedEvent.Set();
             }
@@ -354,7 +355,9 @@ namespace Bravorio.Communication.LonDriverModule
 
             // Hlavny thread caka na ukoncenie vsetkych threadov, ktore pracuju normalne, cize nie su vo failed stave.
             // Tie vo failed stave sa uz sami ukoncili
-            if (!NodeSyncObjects.Values.Any(x => x.Status == ThreadStatus.tsRecovering || x.Status == ThreadStatus.tsClosing))
+            // A released thread that has not woken yet still holds its attach result and has to close.
+            if (!NodeSyncObjects.Values.Any(x => x.Status == ThreadStatus.tsRecovering || x.Status == ThreadStatus.tsClosing
+                || x.Status == ThreadStatus.tsReadyForBroadcast || x.Status == ThreadStatus.tsDownloadRejected))
             {
                 TaskFinishedEvent.Set();
             }
