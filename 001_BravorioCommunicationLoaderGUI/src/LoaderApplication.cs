@@ -801,7 +801,10 @@ namespace Bravorio.Communication.LoaderGUI
                             DownloadObject dla = descriptor.DownloadObjects[0];
                             if (descriptor.DownloadObjects.Any(x => x.ObjectID.Equals(componentName)))
                                 dla = descriptor.DownloadObjects.First(x => x.ObjectID.Equals(componentName));
-                            node.IsUpToDate = node.Version.Equals(dla.GetNewestVersionForNode(node)?.VersionID);
+                            // No application is chosen before a build date reply of the family, so
+                            // there is no newest version to compare with yet.
+                            if (dla.AppDescriptorQueue.Count > 0)
+                                node.IsUpToDate = node.Version.Equals(dla.GetNewestVersionForNode(node)?.VersionID);
                             node.Parent.IsUpToDate = node.Parent.Values.All(x => x.IsUpToDate);
                             node.Parent.Parent.IsUpToDate = node.Parent.Parent.Values.All(x => x.IsUpToDate);
                         }

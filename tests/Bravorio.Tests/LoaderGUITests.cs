@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -90,6 +91,25 @@ namespace Bravorio.Tests
             Assert.Equal("1.23", lme.Version);
             Assert.True(mFixture.Family("CU951").Values.Single().IsUpToDate);
             Assert.Equal("1.23", lme.Values.Single(d => d.Node == 6).VersionDescriptor.Version);
+        }
+
+        [Fact]
+        public void DescriptorAnsweredBeforeTheBuildDateLeavesTheDevicesAsTheyAre()
+        {
+            DeviceDescriptor family = mFixture.App.LoaderObjectList["LME"];
+            List<AppDescriptor> queue = family.DownloadObjects[0].AppDescriptorQueue;
+            AppDescriptor[] chosen = queue.ToArray();
+            // as before the first build date reply of the family
+            queue.Clear();
+            try
+            {
+                mFixture.App.UpdateVersionNames("UpdateMain", family);
+                Assert.Equal("1.23", mFixture.Family("LME").Version);
+            }
+            finally
+            {
+                queue.AddRange(chosen);
+            }
         }
 
         [Fact]
