@@ -25,7 +25,7 @@ namespace Bravorio.Tests
     public sealed class LoaderFixture : IDisposable
     {
         public static readonly string ProgramData = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory,
-            "../../../../001_BravorioCommunicationLoaderGUI/ProgramData"));
+            "../../../../Bravorio.Communication.LoaderGUI/ProgramData"));
         public readonly ServiceFixture Service = new ServiceFixture();
         public readonly LonDriver Driver = new LonDriver();
         internal readonly LoaderApplication App;
