@@ -20,9 +20,9 @@ namespace Bravorio.Communication.Common
         {
             System.Xml.Serialization.XmlSerializer mySerializer = new System.Xml.Serialization.XmlSerializer(typeof(RoutingTableData));
             // To read the data, create a MemoryStream.
-            MemoryStream myFileStream = new MemoryStream(stream);
+            MemoryStream memStream = new MemoryStream(stream);
             // Call the Deserialize method and cast to the object type.
-            mRoutingTableData = (RoutingTableData)mySerializer.Deserialize(myFileStream);
+            mRoutingTableData = (RoutingTableData)mySerializer.Deserialize(memStream);
             
         }
 
