@@ -34,7 +34,7 @@ namespace Bravorio.Communication.CommService {
             serverProvider.TypeFilterLevel = TypeFilterLevel.Low;
             IDictionary props = new Hashtable();
             props["port"] = Settings.Default.RemotePort;
-            props["name"] = "RemoteServer";
+            props["name"] = Constants.cServerPortName;
             props["exclusiveAddressUse"] = false;
             // only the tray manager on this machine reads and sets the service's data
             props["rejectRemoteRequests"] = true;
