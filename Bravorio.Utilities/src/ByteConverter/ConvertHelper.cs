@@ -20,29 +20,25 @@ namespace Bravorio.Utilities.ByteConverter
         /// </summary>
         public static ushort ToUshort(byte[] command, int startIndex)
         {
-            var result = (ushort)((command[startIndex] << 8) + command[startIndex + 1]);
-            return result;
+            return (ushort)((command[startIndex] << 8) + command[startIndex + 1]);
         }
 
         public static uint ToUint(byte[] command, int startIndex)
         {
-            var result = ((uint)command[startIndex] << 24) + ((uint)command[startIndex + 1] << 16) +
-                         ((uint)command[startIndex + 2] << 8) + (uint)command[startIndex + 3];
-            return result;
+            return ((uint)command[startIndex] << 24) + ((uint)command[startIndex + 1] << 16) +
+                   ((uint)command[startIndex + 2] << 8) + (uint)command[startIndex + 3];
         }
 
         public static int ToInt(byte[] command, int startIndex)
         {
             // A first byte of 0x80 or more overflows into the sign bit, so the result is negative.
-            var result = (command[startIndex] << 24) + (command[startIndex + 1] << 16) +
-                         (command[startIndex + 2] << 8) + command[startIndex + 3];
-            return result;
+            return (command[startIndex] << 24) + (command[startIndex + 1] << 16) +
+                   (command[startIndex + 2] << 8) + command[startIndex + 3];
         }
 
         public static short ToShort(byte[] command, int startIndex)
         {
-            var result = (short)((command[startIndex] << 8) + command[startIndex + 1]);
-            return result;
+            return (short)((command[startIndex] << 8) + command[startIndex + 1]);
         }
 
         /// <summary>
@@ -51,8 +47,7 @@ namespace Bravorio.Utilities.ByteConverter
         /// </summary>
         public static double ToDoubleOfScaledShort(byte[] command, int startIndex, int scalingFactor)
         {
-            var tempVal = ToShort(command, startIndex);
-            return tempVal / (double)scalingFactor;
+            return ToShort(command, startIndex) / (double)scalingFactor;
         }
 
         public static double MotorolaToDouble(byte[] command, int startIndex)
@@ -66,15 +61,13 @@ namespace Bravorio.Utilities.ByteConverter
         public static byte[] FloatToMotorola(float value)
         {
             var bytes = BitConverter.GetBytes(value);
-            var motorolaBytes = new byte[] { bytes[3], bytes[2], bytes[1], bytes[0] };
-            return motorolaBytes;
+            return new byte[] { bytes[3], bytes[2], bytes[1], bytes[0] };
         }
 
         public static byte[] UintToByteArray(uint value)
         {
             var bytes = BitConverter.GetBytes(value);
-            var retValue = new byte[] {bytes[3], bytes[2], bytes[1], bytes[0]};
-            return retValue;
+            return new byte[] {bytes[3], bytes[2], bytes[1], bytes[0]};
         }
     }
 }
