@@ -117,7 +117,7 @@ namespace Bravorio.Utilities
             {
                 // Maps 1 to 'A' and 26 to 'Z'. Values outside that range give characters other
                 // than letters.
-                chars[i] = (Char)(64 + (Int32)values[i]);
+                chars[i] = (Char)(64 + values[i]);
             }
             return chars;
         }
