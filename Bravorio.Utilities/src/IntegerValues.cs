@@ -21,21 +21,21 @@ namespace Bravorio.Utilities
             {
                 // Entries are separated by ';' and a range uses '-'. Empty entries are skipped, so
                 // ";;" is valid.
-                var split = values.Split(semiColon, StringSplitOptions.RemoveEmptyEntries);
+                var entries = values.Split(semiColon, StringSplitOptions.RemoveEmptyEntries);
 
-                foreach (var val in split)
+                foreach (var entry in entries)
                 {
                     // Because '-' is a separator, "-5" becomes a single value of 5, and negative
                     // numbers can never be entered.
-                    var split2 = val.Split(dash, StringSplitOptions.RemoveEmptyEntries);
-                    if (split2.Length > 2)
+                    var bounds = entry.Split(dash, StringSplitOptions.RemoveEmptyEntries);
+                    if (bounds.Length > 2)
                     {
-                        throw new ArgumentException(String.Format("Invalid IntegerValues syntax '{0}'! Use *[int(-int);] e.g. '1-5;12'", val));
+                        throw new ArgumentException(String.Format("Invalid IntegerValues syntax '{0}'! Use *[int(-int);] e.g. '1-5;12'", entry));
                     }
 
-                    foreach (var val2 in split2)
+                    foreach (var bound in bounds)
                     {
-                        ParseValue(val2);
+                        ParseValue(bound);
                     }
                 }
             }
@@ -153,30 +153,30 @@ namespace Bravorio.Utilities
 
           // Formatting the value first turns null into an empty string, so a null value gives an
           // empty array instead of throwing.
-          var split = string.Format("{0}", value).Split(semiColon, StringSplitOptions.RemoveEmptyEntries);
+          var entries = string.Format("{0}", value).Split(semiColon, StringSplitOptions.RemoveEmptyEntries);
           
-          foreach (var val in split)
+          foreach (var entry in entries)
           {
-              var split2 = val.Split(dash, StringSplitOptions.RemoveEmptyEntries);
+              var bounds = entry.Split(dash, StringSplitOptions.RemoveEmptyEntries);
               // An entry of dashes only, which Validate accepts, holds no number and is skipped.
-              if (split2.Length == 0)
+              if (bounds.Length == 0)
               {
                   continue;
               }
               
               // A piece like "1-2-3" would use only the first and last numbers here; Validate
               // rejects it, but Parse does not.
-              var minVal = ParseValue(split2[0]);
+              var minVal = ParseValue(bounds[0]);
 
               // No range
-              if (split2.Length == 1)
+              if (bounds.Length == 1)
               {
                   AddInt(list, minVal, enableZeroValues, enableDuplicateValues);
               }
               // Range
               else
               {
-                  var maxVal = ParseValue(split2[split2.Length - 1]);
+                  var maxVal = ParseValue(bounds[bounds.Length - 1]);
 
                   // Equal bounds use the reverse branch, which adds that one value. Reverse ranges
                   // keep their descending order, for example "5-3" gives 5, 4, 3.
