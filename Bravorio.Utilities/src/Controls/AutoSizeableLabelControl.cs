@@ -42,7 +42,7 @@ namespace Bravorio.Utilities.Controls
                     if (sizeOriginal.Height >= this.ClientSize.Height)
                     {
                         // Make sure font height is smaller than label client height.
-                        int size = 0;
+                        int step = 0;
                         bool maxFontReached = false;
                         do
                         {
@@ -51,8 +51,8 @@ namespace Bravorio.Utilities.Controls
                             // 39, 38 and so on, never below 1. The size tried before is
                             // disposed; the starting font is not this loop's own.
                             Font previous = font;
-                            font = new Font(font.FontFamily.Name, Math.Max(this.ClientSize.Height * 2f / 3f - size, 1f), font.Style);
-                            if (size > 0) previous.Dispose();
+                            font = new Font(font.FontFamily.Name, Math.Max(this.ClientSize.Height * 2f / 3f - step, 1f), font.Style);
+                            if (step > 0) previous.Dispose();
                             // Once the clamp reaches 1 point no smaller size exists, so the loop
                             // ends and keeps the 1-point font.
                             if (font.Size == 1.0f)
@@ -60,12 +60,12 @@ namespace Bravorio.Utilities.Controls
                                 break;
                             }
 
-                            size++;
+                            step++;
                             sizeOriginal = gfx.MeasureString(strText, font);
                             // Without MaxFont this stays false, so the loop ends once the width fits.
                             maxFontReached = (this.mMaxFont != null && font.Size > this.mMaxFont.Size);
                         }
-                        while ((sizeOriginal.Width > this.ClientSize.Width - 2 * this.mTextPadding || maxFontReached) && size < 100);
+                        while ((sizeOriginal.Width > this.ClientSize.Width - 2 * this.mTextPadding || maxFontReached) && step < 100);
 
                         mLabelControl.Font = font;
                     }
@@ -84,17 +84,17 @@ namespace Bravorio.Utilities.Controls
                             // it fits within the height minus one padding, at most 100 passes.
                             if (sizeOriginal.Height >= this.ClientSize.Height)
                             {
-                                int size = 0;
+                                int step = 0;
                                 do
                                 {
                                     // The font before, widened or tried, is this method's own.
                                     Font previous = font;
-                                    font = new Font(font.FontFamily.Name, Math.Max(1.0f, Math.Abs(this.ClientSize.Height * 2f / 3f - size)), font.Style);
+                                    font = new Font(font.FontFamily.Name, Math.Max(1.0f, Math.Abs(this.ClientSize.Height * 2f / 3f - step)), font.Style);
                                     previous.Dispose();
-                                    size++;
+                                    step++;
                                     sizeOriginal = gfx.MeasureString(strText, font);
                                 }
-                                while (sizeOriginal.Height > this.ClientSize.Height - this.mTextPadding && size < 100);
+                                while (sizeOriginal.Height > this.ClientSize.Height - this.mTextPadding && step < 100);
                             }
                         }
 
