@@ -37,9 +37,9 @@ namespace Bravorio.Utilities.Controls
             {
                 using (Graphics gfx = this.CreateGraphics())
                 {
-                    SizeF sizeOriginal = gfx.MeasureString(strText, font);
+                    SizeF textSize = gfx.MeasureString(strText, font);
 
-                    if (sizeOriginal.Height >= this.ClientSize.Height)
+                    if (textSize.Height >= this.ClientSize.Height)
                     {
                         // Make sure font height is smaller than label client height.
                         int step = 0;
@@ -61,11 +61,11 @@ namespace Bravorio.Utilities.Controls
                             }
 
                             step++;
-                            sizeOriginal = gfx.MeasureString(strText, font);
+                            textSize = gfx.MeasureString(strText, font);
                             // Without MaxFont this stays false, so the loop ends once the width fits.
                             maxFontReached = (this.mMaxFont != null && font.Size > this.mMaxFont.Size);
                         }
-                        while ((sizeOriginal.Width > this.ClientSize.Width - 2 * this.mTextPadding || maxFontReached) && step < 100);
+                        while ((textSize.Width > this.ClientSize.Width - 2 * this.mTextPadding || maxFontReached) && step < 100);
 
                         mLabelControl.Font = font;
                     }
@@ -77,12 +77,12 @@ namespace Bravorio.Utilities.Controls
                             // Scales the font linearly so the text spans the width inside the
                             // padding: 20 pt measured 400 px wide in a 500 px client with padding
                             // 10 becomes 20 * 480 / 400 = 24 pt.
-                            font = new Font(font.FontFamily.Name, Math.Max(font.Size * (this.ClientSize.Width - this.mTextPadding * 2f) / sizeOriginal.Width, 1.0f), font.Style);
-                            sizeOriginal = gfx.MeasureString(strText, font);
+                            font = new Font(font.FontFamily.Name, Math.Max(font.Size * (this.ClientSize.Width - this.mTextPadding * 2f) / textSize.Width, 1.0f), font.Style);
+                            textSize = gfx.MeasureString(strText, font);
 
                             // If widening made the text too tall, the size is stepped down until
                             // it fits within the height minus one padding, at most 100 passes.
-                            if (sizeOriginal.Height >= this.ClientSize.Height)
+                            if (textSize.Height >= this.ClientSize.Height)
                             {
                                 int step = 0;
                                 do
@@ -92,9 +92,9 @@ namespace Bravorio.Utilities.Controls
                                     font = new Font(font.FontFamily.Name, Math.Max(1.0f, Math.Abs(this.ClientSize.Height * 2f / 3f - step)), font.Style);
                                     previous.Dispose();
                                     step++;
-                                    sizeOriginal = gfx.MeasureString(strText, font);
+                                    textSize = gfx.MeasureString(strText, font);
                                 }
-                                while (sizeOriginal.Height > this.ClientSize.Height - this.mTextPadding && step < 100);
+                                while (textSize.Height > this.ClientSize.Height - this.mTextPadding && step < 100);
                             }
                         }
 
