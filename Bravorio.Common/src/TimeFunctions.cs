@@ -103,7 +103,7 @@ public class TimeFunctions
          }
       }
 
-      int dayOfMonth = 0;
+      int month = 0;
       int remainingDays = (int)days;
       // Whole months are subtracted until the count goes negative. That month is the result, and
       // the negative rest gives the day within it.
@@ -117,16 +117,16 @@ public class TimeFunctions
 
          if (remainingDays < 0)
          {
-            dayOfMonth = monthIndex;
+            month = monthIndex;
             break;
          }
       }
 
       // Adds the month length back to get a zero-based day, then adds 1 to make it one-based.
-      int days_in_curr_month = remainingDays + DaysOfMonth[monthIndex] + 1;
+      int dayOfMonth = remainingDays + DaysOfMonth[monthIndex] + 1;
       if (monthIndex == 2 & isLeapYear)
       {
-         days_in_curr_month += 1;
+         dayOfMonth += 1;
       }
 
       days = ms_rest / cOneHour;
@@ -144,7 +144,7 @@ public class TimeFunctions
       // Hundredths are turned back into milliseconds, so precision below 10 ms is lost.
       int millisecond = (int)ms_rest * 10;
 
-      return new DateTime(year, dayOfMonth, days_in_curr_month, hour, minute, second, millisecond);
+      return new DateTime(year, month, dayOfMonth, hour, minute, second, millisecond);
    }
 
    /// <summary>
