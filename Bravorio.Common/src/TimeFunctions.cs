@@ -84,7 +84,7 @@ public class TimeFunctions
       int monthIndex;
       bool isLeapYear = DateTime.IsLeapYear(year);
       uint days = timemark / cOneDay;
-      uint ms_rest = timemark % cOneDay;
+      uint hundredths = timemark % cOneDay;
 
       if (isLeapYear)
       {
@@ -129,20 +129,20 @@ public class TimeFunctions
          dayOfMonth += 1;
       }
 
-      days = ms_rest / cOneHour;
-      ms_rest = ms_rest % cOneHour;
+      days = hundredths / cOneHour;
+      hundredths = hundredths % cOneHour;
       int hour = (int)days;
 
-      days = ms_rest / cOneMinute;
-      ms_rest = ms_rest % cOneMinute;
+      days = hundredths / cOneMinute;
+      hundredths = hundredths % cOneMinute;
       int minute = (int)days;
 
-      days = ms_rest / cOneSecond;
-      ms_rest = ms_rest % cOneSecond;
+      days = hundredths / cOneSecond;
+      hundredths = hundredths % cOneSecond;
       int second = (int)days;
 
       // Hundredths are turned back into milliseconds, so precision below 10 ms is lost.
-      int millisecond = (int)ms_rest * 10;
+      int millisecond = (int)hundredths * 10;
 
       return new DateTime(year, month, dayOfMonth, hour, minute, second, millisecond);
    }
