@@ -99,16 +99,16 @@ namespace Bravorio.Common
             // The cursor of the sub buffer is kept at the same absolute data position. For
             // example, with cursor 10 and start 4 the new cursor is 6, and a cursor before the
             // start is clamped to 0.
-            int startIndex = this.ReadCursor - startPosition;
+            int subCursor = this.ReadCursor - startPosition;
 
             // Start and length are clamped so the copy stays inside the data. For example, with a
             // count of 8, start 6 and length 5 give length 2.
             startPosition = (startPosition < this.Data.Count) ? startPosition : this.Data.Count;
             length = ((startPosition + length) < this.Data.Count) ? length : this.Data.Count - startPosition;
-            startIndex = startIndex >= 0 ? startIndex : 0;
-            byte[] temp = new byte[length];
-            Array.Copy(this.Data.ToArray(), startPosition, temp, 0, length);
-            return new ByteBuffer(temp, EndianConversion) { ReadCursor = startIndex };
+            subCursor = subCursor >= 0 ? subCursor : 0;
+            byte[] subData = new byte[length];
+            Array.Copy(this.Data.ToArray(), startPosition, subData, 0, length);
+            return new ByteBuffer(subData, EndianConversion) { ReadCursor = subCursor };
         }
 
         /// <summary>
@@ -230,12 +230,12 @@ namespace Bravorio.Common
             // Callers of the fixed-size reads must therefore have enough bytes left.
             length = ((this.ReadCursor + length) > this.Data.Count) ? (this.Data.Count - this.ReadCursor) : length;
             
-            byte[] temp = new byte[length];
-            Array.Copy(this.Data.ToArray(), this.ReadCursor, temp, 0, length);
+            byte[] bytes = new byte[length];
+            Array.Copy(this.Data.ToArray(), this.ReadCursor, bytes, 0, length);
             // The cursor moves by the number of bytes actually returned, not by the number
             // requested.
             this.ReadCursor += length;
-            return temp;
+            return bytes;
         }
 
         public byte ReadChar()
