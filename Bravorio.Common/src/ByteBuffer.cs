@@ -307,10 +307,10 @@ namespace Bravorio.Common
             // The string ends at the first zero at or after the cursor, or at the requested
             // length, whichever comes first. The zero is left unread, so the next read starts on
             // it.
-            int lastByte = this.GetNextIndexOf(0x00);
-            if (lastByte >= 0)
+            int endIndex = this.GetNextIndexOf(0x00);
+            if (endIndex >= 0)
             {
-                length = ((length + ReadCursor) > lastByte) ? lastByte - ReadCursor : length;
+                length = ((length + ReadCursor) > endIndex) ? endIndex - ReadCursor : length;
             }
             else
             {
@@ -325,14 +325,14 @@ namespace Bravorio.Common
         /// </summary>
         public string ReadStringUTF8()
         {
-            int lastByte = this.GetNextIndexOf(0x00);
-            if (lastByte < 0)
+            int endIndex = this.GetNextIndexOf(0x00);
+            if (endIndex < 0)
             {
-                lastByte = Length;
+                endIndex = Length;
             }
             // The read length is the distance from the cursor to the terminator or to the end. It
             // is zero when the cursor is already on a zero byte.
-            return Encoding.UTF8.GetString(ReadData(lastByte - ReadCursor));
+            return Encoding.UTF8.GetString(ReadData(endIndex - ReadCursor));
         }
 
         #endregion read methods
