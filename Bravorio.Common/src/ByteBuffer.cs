@@ -200,14 +200,12 @@ namespace Bravorio.Common
         {
             // Characters are written as one byte each in ISO-8859-1, so code points 0-255 keep
             // their value, unlike ASCII, which is limited to 7 bits.
-            Encoding ascii = Encoding.GetEncoding("ISO-8859-1");
-            AppendData(ascii.GetBytes(value));
+            AppendData(Encoding.GetEncoding("ISO-8859-1").GetBytes(value));
         }
 
         public void AppendStringUTF8(string value)
         {
-            Encoding utf8 = Encoding.UTF8;
-            AppendData(utf8.GetBytes(value));
+            AppendData(Encoding.UTF8.GetBytes(value));
         }
 
         #endregion append methods
