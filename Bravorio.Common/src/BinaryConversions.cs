@@ -31,9 +31,9 @@ namespace Bravorio.Common
                 }
                 strBytes = strBytesList.ToArray();
             }
-            int numChars = strBytes.Length;
-            byte[] bytes = new byte[numChars];
-            for (int i = 0; i < numChars; i++)
+            int numBytes = strBytes.Length;
+            byte[] bytes = new byte[numBytes];
+            for (int i = 0; i < numBytes; i++)
             {
                 bytes[i] = Convert.ToByte(strBytes[i], 16);
             }
