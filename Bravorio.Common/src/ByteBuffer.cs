@@ -99,16 +99,16 @@ namespace Bravorio.Common
             // The cursor of the sub buffer is kept at the same absolute data position. For
             // example, with cursor 10 and start 4 the new cursor is 6, and a cursor before the
             // start is clamped to 0.
-            int startIndex = this.ReadCursor - startPosition;
+            int subCursor = this.ReadCursor - startPosition;
 
             // Start and length are clamped so the copy stays inside the data. For example, with a
             // count of 8, start 6 and length 5 give length 2.
             startPosition = (startPosition < this.Data.Count) ? startPosition : this.Data.Count;
             length = ((startPosition + length) < this.Data.Count) ? length : this.Data.Count - startPosition;
-            startIndex = startIndex >= 0 ? startIndex : 0;
-            byte[] temp = new byte[length];
-            Array.Copy(this.Data.ToArray(), startPosition, temp, 0, length);
-            return new ByteBuffer(temp, EndianConversion) { ReadCursor = startIndex };
+            subCursor = subCursor >= 0 ? subCursor : 0;
+            byte[] subData = new byte[length];
+            Array.Copy(this.Data.ToArray(), startPosition, subData, 0, length);
+            return new ByteBuffer(subData, EndianConversion) { ReadCursor = subCursor };
         }
 
         /// <summary>
@@ -200,14 +200,12 @@ namespace Bravorio.Common
         {
             // Characters are written as one byte each in ISO-8859-1, so code points 0-255 keep
             // their value, unlike ASCII, which is limited to 7 bits.
-            Encoding ascii = Encoding.GetEncoding("ISO-8859-1");
-            AppendData(ascii.GetBytes(value));
+            AppendData(Encoding.GetEncoding("ISO-8859-1").GetBytes(value));
         }
 
         public void AppendStringUTF8(string value)
         {
-            Encoding utf8 = Encoding.UTF8;
-            AppendData(utf8.GetBytes(value));
+            AppendData(Encoding.UTF8.GetBytes(value));
         }
 
         #endregion append methods
@@ -230,12 +228,12 @@ namespace Bravorio.Common
             // Callers of the fixed-size reads must therefore have enough bytes left.
             length = ((this.ReadCursor + length) > this.Data.Count) ? (this.Data.Count - this.ReadCursor) : length;
             
-            byte[] temp = new byte[length];
-            Array.Copy(this.Data.ToArray(), this.ReadCursor, temp, 0, length);
+            byte[] bytes = new byte[length];
+            Array.Copy(this.Data.ToArray(), this.ReadCursor, bytes, 0, length);
             // The cursor moves by the number of bytes actually returned, not by the number
             // requested.
             this.ReadCursor += length;
-            return temp;
+            return bytes;
         }
 
         public byte ReadChar()
@@ -307,10 +305,10 @@ namespace Bravorio.Common
             // The string ends at the first zero at or after the cursor, or at the requested
             // length, whichever comes first. The zero is left unread, so the next read starts on
             // it.
-            int lastByte = this.GetNextIndexOf(0x00);
-            if (lastByte >= 0)
+            int endIndex = this.GetNextIndexOf(0x00);
+            if (endIndex >= 0)
             {
-                length = ((length + ReadCursor) > lastByte) ? lastByte - ReadCursor : length;
+                length = ((length + ReadCursor) > endIndex) ? endIndex - ReadCursor : length;
             }
             else
             {
@@ -325,14 +323,14 @@ namespace Bravorio.Common
         /// </summary>
         public string ReadStringUTF8()
         {
-            int lastByte = this.GetNextIndexOf(0x00);
-            if (lastByte < 0)
+            int endIndex = this.GetNextIndexOf(0x00);
+            if (endIndex < 0)
             {
-                lastByte = Length;
+                endIndex = Length;
             }
             // The read length is the distance from the cursor to the terminator or to the end. It
             // is zero when the cursor is already on a zero byte.
-            return Encoding.UTF8.GetString(ReadData(lastByte - ReadCursor));
+            return Encoding.UTF8.GetString(ReadData(endIndex - ReadCursor));
         }
 
         #endregion read methods

@@ -84,7 +84,7 @@ public class TimeFunctions
       int monthIndex;
       bool isLeapYear = DateTime.IsLeapYear(year);
       uint days = timemark / cOneDay;
-      uint ms_rest = timemark % cOneDay;
+      uint hundredths = timemark % cOneDay;
 
       if (isLeapYear)
       {
@@ -103,7 +103,7 @@ public class TimeFunctions
          }
       }
 
-      int dayOfMonth = 0;
+      int month = 0;
       int remainingDays = (int)days;
       // Whole months are subtracted until the count goes negative. That month is the result, and
       // the negative rest gives the day within it.
@@ -117,34 +117,34 @@ public class TimeFunctions
 
          if (remainingDays < 0)
          {
-            dayOfMonth = monthIndex;
+            month = monthIndex;
             break;
          }
       }
 
       // Adds the month length back to get a zero-based day, then adds 1 to make it one-based.
-      int days_in_curr_month = remainingDays + DaysOfMonth[monthIndex] + 1;
+      int dayOfMonth = remainingDays + DaysOfMonth[monthIndex] + 1;
       if (monthIndex == 2 & isLeapYear)
       {
-         days_in_curr_month += 1;
+         dayOfMonth += 1;
       }
 
-      days = ms_rest / cOneHour;
-      ms_rest = ms_rest % cOneHour;
+      days = hundredths / cOneHour;
+      hundredths = hundredths % cOneHour;
       int hour = (int)days;
 
-      days = ms_rest / cOneMinute;
-      ms_rest = ms_rest % cOneMinute;
+      days = hundredths / cOneMinute;
+      hundredths = hundredths % cOneMinute;
       int minute = (int)days;
 
-      days = ms_rest / cOneSecond;
-      ms_rest = ms_rest % cOneSecond;
+      days = hundredths / cOneSecond;
+      hundredths = hundredths % cOneSecond;
       int second = (int)days;
 
       // Hundredths are turned back into milliseconds, so precision below 10 ms is lost.
-      int millisecond = (int)ms_rest * 10;
+      int millisecond = (int)hundredths * 10;
 
-      return new DateTime(year, dayOfMonth, days_in_curr_month, hour, minute, second, millisecond);
+      return new DateTime(year, month, dayOfMonth, hour, minute, second, millisecond);
    }
 
    /// <summary>
