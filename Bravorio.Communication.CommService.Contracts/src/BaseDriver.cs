@@ -108,7 +108,7 @@ namespace Bravorio.Communication.CommService.Contracts
                   {
                      switch (command.Command)
                      {
-                        case "Config"://do not pass on config messages
+                        case RemoteCommand.CommandType.cConfig://do not pass on config messages
                            break;
                         default:
                            ProcessData(command);
