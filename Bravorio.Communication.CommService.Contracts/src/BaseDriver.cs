@@ -169,7 +169,7 @@ namespace Bravorio.Communication.CommService.Contracts
          }
          // A read returns at most 1000 bytes; longer datagrams arrive across several reads and are
          // joined via mIncompleteData.
-         mDataBuffer = new byte[1000];
+         mDataBuffer = new byte[CommunicationConstants.cBufferSize];
          WaitForData(mSocket);
       }
 
