@@ -539,14 +539,14 @@ namespace Bravorio.Communication.LonDriverModule
             List<byte> mMessageCollector = new List<byte>();
             bool isMsgCompleted = false;
             bool est3150 = false;
-            byte nodeByte = 0;
-            byte subByte = 0;
+            byte subnet = 0;
+            byte node = 0;
             int isDomain0 = 1;
 
             if ((receivedData[0] & 15) == 8) // handling for service pin message - only will get this on EST3150 module
             {
-                nodeByte = ByteAt(receivedData, 6);              // the 3150 serivce pin message only comes back as 8b 80 B1 // parameter
-                subByte = (byte)(ByteAt(receivedData, 7) & 127); // the 3150 serivce pin message only comes back as 8b 80 B1 // parameter
+                subnet = ByteAt(receivedData, 6);              // the 3150 serivce pin message only comes back as 8b 80 B1 // parameter
+                node = (byte)(ByteAt(receivedData, 7) & 127); // the 3150 serivce pin message only comes back as 8b 80 B1 // parameter
                 isDomain0 = (ByteAt(receivedData, 7) & 128) > 0 ? 1 : 0;
             }
             else if ((receivedData[0] & 15) == 6) // determine service pin message
@@ -565,15 +565,15 @@ namespace Bravorio.Communication.LonDriverModule
                     int len = ByteAt(receivedData, 5) & 0x3f;
                     if (len == 1)
                     {
-                        subByte = (byte)(ByteAt(receivedData, 6) & 127);
-                        nodeByte = ByteAt(receivedData, 9);
+                        node = (byte)(ByteAt(receivedData, 6) & 127);
+                        subnet = ByteAt(receivedData, 9);
                     }
                     isDomain0 = (ByteAt(receivedData, 6) & 128) > 0 ? 1 : 0;
                 }
                 else
                 {
-                    nodeByte = ByteAt(receivedData, 6);
-                    subByte = (byte)(ByteAt(receivedData, 7) & 127);
+                    subnet = ByteAt(receivedData, 6);
+                    node = (byte)(ByteAt(receivedData, 7) & 127);
                     isDomain0 = (ByteAt(receivedData, 7) & 128) > 0 ? 1 : 0;
                     est3150 = true;
                 }
@@ -584,8 +584,8 @@ namespace Bravorio.Communication.LonDriverModule
                 curDevice = sender.CurrentDomain0Device;
                 sender.Domain0MsgCompleted.Set();
             }
-            else if (nodeByte != 0 && subByte != 0)
-                sender.DeviceListBySubnetNode.TryGetValue(nodeByte * 256 + subByte, out curDevice);
+            else if (subnet != 0 && node != 0)
+                sender.DeviceListBySubnetNode.TryGetValue(subnet * 256 + node, out curDevice);
 
             if (isMsgCompleted) // this is for return recognition of the est 3150 module
             {
@@ -650,16 +650,16 @@ namespace Bravorio.Communication.LonDriverModule
                             mMessageCollector.Add(receivedData[i + 17 + 6]);
                         }
                         string neuronString = e.GetString(mMessageCollector.ToArray());
-                        string deviceName = string.Format(CultureInfo.InvariantCulture, "{0} S{1} N{2}", neuronString, nodeByte, subByte);
+                        string deviceName = string.Format(CultureInfo.InvariantCulture, "{0} S{1} N{2}", neuronString, subnet, node);
                         curDevice = new LonDevice(string.Format(CultureInfo.InvariantCulture, "{0}\\{1}\\{2}\\{3}", Environment.MachineName, DriverName, sender.DeviceName, deviceName), deviceName, ConnectionType.LonDevice);
-                        curDevice.Node = subByte;
-                        curDevice.Subnet = nodeByte;
+                        curDevice.Node = node;
+                        curDevice.Subnet = subnet;
                         curDevice.NeuronString = neuronString;
                         curDevice.NeuronID = neuronId;
 
-                        if (nodeByte != 0 && subByte != 0)
+                        if (subnet != 0 && node != 0)
                         {
-                            sender.DeviceListBySubnetNode.Add((nodeByte * 256) + subByte, curDevice);
+                            sender.DeviceListBySubnetNode.Add((subnet * 256) + node, curDevice);
                             sender.DeviceListByDeviceID.Add(curDevice.ID, curDevice);
                         }
                         else
@@ -674,7 +674,7 @@ namespace Bravorio.Communication.LonDriverModule
                             }
                         }
                     }
-                    sender.SendModeOff(nodeByte, subByte);
+                    sender.SendModeOff(subnet, node);
                     sender.SendQueryID();
                 }
                 else if (curDevice != null) // if we can decode node then send data back
@@ -713,7 +713,7 @@ namespace Bravorio.Communication.LonDriverModule
                 }
                 else // for initial no returning messages - doing list
                 {
-                    if (nodeByte > 0 && subByte > 0)
+                    if (subnet > 0 && node > 0)
                     {
                         if (isDomain0 == 1)
                         {
@@ -732,20 +732,20 @@ namespace Bravorio.Communication.LonDriverModule
                                     mMessageCollector.Add(receivedData[i + 17 + 13]);
                                 }
                                 string neuronString = e.GetString(mMessageCollector.ToArray());
-                                string deviceName = string.Format(CultureInfo.InvariantCulture, "{0} S{1} N{2}", neuronString, nodeByte, subByte);
+                                string deviceName = string.Format(CultureInfo.InvariantCulture, "{0} S{1} N{2}", neuronString, subnet, node);
                                 LonDevice newDevice = new LonDevice(string.Format(CultureInfo.InvariantCulture, "{0}\\{1}\\{2}\\{3}", Environment.MachineName, DriverName, sender.DeviceName, deviceName), deviceName, ConnectionType.LonDevice);
-                                newDevice.Node = subByte;
-                                newDevice.Subnet = nodeByte;
+                                newDevice.Node = node;
+                                newDevice.Subnet = subnet;
                                 newDevice.NeuronString = neuronString;
                                 newDevice.NeuronID = neuronId;
-                                sender.DeviceListBySubnetNode.Add((nodeByte * 256) + subByte, newDevice);
+                                sender.DeviceListBySubnetNode.Add((subnet * 256) + node, newDevice);
                                 sender.DeviceListByDeviceID.Add(newDevice.ID, newDevice);
                             }
                             else
                             {
                                 if (!est3150)
                                 {
-                                    sender.SendIDRequest(nodeByte, subByte);
+                                    sender.SendIDRequest(subnet, node);
                                     bool isRCIFilter = false;
                                     Int16 i = 0;
                                     if (ByteAt(receivedData, 16) == 0x3e)
@@ -757,7 +757,7 @@ namespace Bravorio.Communication.LonDriverModule
                                     {
                                         mMessageCollector.Add(receivedData[i + 16]);
                                     }
-                                    RemoteCommand returnValue = new RemoteCommand(Environment.MachineName, Environment.MachineName + "\\" + base.DriverName + "\\" + sender.DeviceName + "\\Unknown Device S" + nodeByte + " N" + subByte + "",
+                                    RemoteCommand returnValue = new RemoteCommand(Environment.MachineName, Environment.MachineName + "\\" + base.DriverName + "\\" + sender.DeviceName + "\\Unknown Device S" + subnet + " N" + node + "",
                                         isRCIFilter ? "RCICommand" : "Binary", BitConverter.ToString(mMessageCollector.ToArray()).Replace("-", " "), "SingleNode", "");
                                     mSocket.Send(returnValue.ToStream());
                                 }
