@@ -541,13 +541,13 @@ namespace Bravorio.Communication.LonDriverModule
             bool est3150 = false;
             byte subnet = 0;
             byte node = 0;
-            int isDomain0 = 1;
+            int domainIndex = 1;
 
             if ((receivedData[0] & 15) == 8) // handling for service pin message - only will get this on EST3150 module
             {
                 subnet = ByteAt(receivedData, 6);              // the 3150 serivce pin message only comes back as 8b 80 B1 // parameter
                 node = (byte)(ByteAt(receivedData, 7) & 127); // the 3150 serivce pin message only comes back as 8b 80 B1 // parameter
-                isDomain0 = (ByteAt(receivedData, 7) & 128) > 0 ? 1 : 0;
+                domainIndex = (ByteAt(receivedData, 7) & 128) > 0 ? 1 : 0;
             }
             else if ((receivedData[0] & 15) == 6) // determine service pin message
             {
@@ -568,18 +568,18 @@ namespace Bravorio.Communication.LonDriverModule
                         node = (byte)(ByteAt(receivedData, 6) & 127);
                         subnet = ByteAt(receivedData, 9);
                     }
-                    isDomain0 = (ByteAt(receivedData, 6) & 128) > 0 ? 1 : 0;
+                    domainIndex = (ByteAt(receivedData, 6) & 128) > 0 ? 1 : 0;
                 }
                 else
                 {
                     subnet = ByteAt(receivedData, 6);
                     node = (byte)(ByteAt(receivedData, 7) & 127);
-                    isDomain0 = (ByteAt(receivedData, 7) & 128) > 0 ? 1 : 0;
+                    domainIndex = (ByteAt(receivedData, 7) & 128) > 0 ? 1 : 0;
                     est3150 = true;
                 }
             }
             LonDevice curDevice = null;
-            if (isDomain0 == 0)
+            if (domainIndex == 0)
             {
                 curDevice = sender.CurrentDomain0Device;
                 sender.Domain0MsgCompleted.Set();
@@ -715,7 +715,7 @@ namespace Bravorio.Communication.LonDriverModule
                 {
                     if (subnet > 0 && node > 0)
                     {
-                        if (isDomain0 == 1)
+                        if (domainIndex == 1)
                         {
                             if (receivedData.Length == 38 && receivedData[16] == 0x2d)
                             {
