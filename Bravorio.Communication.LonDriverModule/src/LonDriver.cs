@@ -272,7 +272,7 @@ namespace Bravorio.Communication.LonDriverModule
                                         if (dev != null && dev.ConnectionQuality != ConnectionQuality.Offline)
                                         {
                                             // send with retries
-                                            lonInterface.SendLonMessage(commandData, dev, 2, false);
+                                            lonInterface.SendLonMessage(commandData, dev, LonInterface.ACKNOWLEDGED, false);
                                         }
                                         break;
                                     case "BroadCast":

@@ -150,7 +150,7 @@ namespace Bravorio.Communication.LonDriverModule
 			int bufLen = binaryStreamList.Count();
 			IntPtr mBufPtr = Marshal.AllocCoTaskMem(bufLen);
 			Marshal.Copy(binaryStreamList.ToArray(), 0, mBufPtr, bufLen);
-			BRAVORIOLonInterface.INT_SendBroadcast(mHandle, 1, 1, subnet, mBufPtr, (short)bufLen);
+			BRAVORIOLonInterface.INT_SendBroadcast(mHandle, 1, UNACKNOWLEDGED, subnet, mBufPtr, (short)bufLen);
 			Marshal.FreeCoTaskMem(mBufPtr);
 		}
 
@@ -240,7 +240,7 @@ namespace Bravorio.Communication.LonDriverModule
 			command.Add(ConvertHelper.LowByte(year));
 			IntPtr mBufPtr = Marshal.AllocCoTaskMem(command.Count);
 			Marshal.Copy(command.ToArray(), 0, mBufPtr, command.Count);
-			BRAVORIOLonInterface.INT_SendBroadcast(mHandle, 1, 1, 0, mBufPtr, (short)command.Count);
+			BRAVORIOLonInterface.INT_SendBroadcast(mHandle, 1, UNACKNOWLEDGED, 0, mBufPtr, (short)command.Count);
 			Marshal.FreeCoTaskMem(mBufPtr);
 		}
 
@@ -250,7 +250,7 @@ namespace Bravorio.Communication.LonDriverModule
 			command.AddRange(new byte[] { 0x6D, 0x01, 0x00, 0x00, 0x15 });
 			IntPtr mBufPtr = Marshal.AllocCoTaskMem(command.Count);
 			Marshal.Copy(command.ToArray(), 0, mBufPtr, command.Count);
-			BRAVORIOLonInterface.INT_SendSubnetNode(mHandle, 1, (byte)3, subnet, node, mBufPtr, (short)command.Count);		
+			BRAVORIOLonInterface.INT_SendSubnetNode(mHandle, 1, REQUEST, subnet, node, mBufPtr, (short)command.Count);		
 			Marshal.FreeCoTaskMem(mBufPtr);		
 		}
 
@@ -260,7 +260,7 @@ namespace Bravorio.Communication.LonDriverModule
 			command.AddRange(new byte[] { 0x61, 0x01});
 			IntPtr mBufPtr = Marshal.AllocCoTaskMem(command.Count);
 			Marshal.Copy(command.ToArray(), 0, mBufPtr, command.Count);
-			BRAVORIOLonInterface.INT_SendBroadcast(mHandle, 1, (byte)3, 0, mBufPtr, (short)command.Count);
+			BRAVORIOLonInterface.INT_SendBroadcast(mHandle, 1, REQUEST, 0, mBufPtr, (short)command.Count);
 			Marshal.FreeCoTaskMem(mBufPtr);
 		}
 
@@ -270,7 +270,7 @@ namespace Bravorio.Communication.LonDriverModule
 			command.AddRange(new byte[] { 0x62, 0x00 });
 			IntPtr mBufPtr = Marshal.AllocCoTaskMem(command.Count);
 			Marshal.Copy(command.ToArray(), 0, mBufPtr, command.Count);
-			BRAVORIOLonInterface.INT_SendSubnetNode(mHandle, 1, (byte)3, subnet, node, mBufPtr, (short)command.Count);
+			BRAVORIOLonInterface.INT_SendSubnetNode(mHandle, 1, REQUEST, subnet, node, mBufPtr, (short)command.Count);
 			Marshal.FreeCoTaskMem(mBufPtr);
 		}
 
@@ -280,7 +280,7 @@ namespace Bravorio.Communication.LonDriverModule
 			command.AddRange(new byte[] { 0x62, 0x00 });
 			IntPtr mBufPtr = Marshal.AllocCoTaskMem(command.Count);
 			Marshal.Copy(command.ToArray(), 0, mBufPtr, command.Count);
-			BRAVORIOLonInterface.INT_SendBroadcast(mHandle, 1, (byte)0, 0, mBufPtr, (short)command.Count);
+			BRAVORIOLonInterface.INT_SendBroadcast(mHandle, 1, UNACK_REPEADTED, 0, mBufPtr, (short)command.Count);
 			Marshal.FreeCoTaskMem(mBufPtr);
 		}
 
@@ -421,13 +421,13 @@ namespace Bravorio.Communication.LonDriverModule
 			command.AddRange(new byte[] { 0x74, 0x02 });
 			IntPtr mBufPtr = Marshal.AllocCoTaskMem(command.Count);
 			Marshal.Copy(command.ToArray(), 0, mBufPtr, command.Count);
-			BRAVORIOLonInterface.INT_SendBroadcast(mHandle, 1, 0, 0, mBufPtr, (short)command.Count);
+			BRAVORIOLonInterface.INT_SendBroadcast(mHandle, 1, UNACK_REPEADTED, 0, mBufPtr, (short)command.Count);
 			Marshal.FreeCoTaskMem(mBufPtr);
 			command.Clear();
 			command.AddRange(new byte[] { 0x62, 0x01 });
 			mBufPtr = Marshal.AllocCoTaskMem(command.Count);
 			Marshal.Copy(command.ToArray(), 0, mBufPtr, command.Count);
-			BRAVORIOLonInterface.INT_SendBroadcast(mHandle, 1, 0, 0, mBufPtr, (short)command.Count);
+			BRAVORIOLonInterface.INT_SendBroadcast(mHandle, 1, UNACK_REPEADTED, 0, mBufPtr, (short)command.Count);
 			Marshal.FreeCoTaskMem(mBufPtr);
 
 	
@@ -445,7 +445,7 @@ namespace Bravorio.Communication.LonDriverModule
 			command.AddRange(new byte[] { 0x74, 0x00 });
 			IntPtr mBufPtr = Marshal.AllocCoTaskMem(command.Count);
 			Marshal.Copy(command.ToArray(), 0, mBufPtr, command.Count);
-			BRAVORIOLonInterface.INT_SendBroadcast(mHandle, 1, 0, 0, mBufPtr, (short)command.Count);
+			BRAVORIOLonInterface.INT_SendBroadcast(mHandle, 1, UNACK_REPEADTED, 0, mBufPtr, (short)command.Count);
 			Marshal.FreeCoTaskMem(mBufPtr);
 			Searching = false;
 		}

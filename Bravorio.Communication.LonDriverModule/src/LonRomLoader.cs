@@ -51,7 +51,7 @@ namespace Bravorio.Communication.LonDriverModule
                         ByteBuffer sendBuffer = new ByteBuffer();
                         sendBuffer.AppendChar((byte)'l');
                         sendBuffer.AppendChar((byte)0);
-                        lonInterface.SendLonMessage(sendBuffer.Data.ToArray(), node, 2, SendViaNeuronID);
+                        lonInterface.SendLonMessage(sendBuffer.Data.ToArray(), node, LonInterface.ACKNOWLEDGED, SendViaNeuronID);
 
                         // Waits before the domain-0 commands that follow the first message.
                         Thread.Sleep(1000);
@@ -60,16 +60,16 @@ namespace Bravorio.Communication.LonDriverModule
                         sendBuffer.AppendChar((byte)'l');
                         sendBuffer.AppendChar((byte)3);
                         sendBuffer.AppendChar((byte)3);
-                        lonInterface.SendDomain0Command(sendBuffer.Data.ToArray(), node, 3, true);
+                        lonInterface.SendDomain0Command(sendBuffer.Data.ToArray(), node, LonInterface.REQUEST, true);
 
                         sendBuffer.Clear();
                         sendBuffer.AppendChar((byte)'S');
-                        lonInterface.SendDomain0Command(sendBuffer.Data.ToArray(), node, 3, true);
+                        lonInterface.SendDomain0Command(sendBuffer.Data.ToArray(), node, LonInterface.REQUEST, true);
 
                         sendBuffer.Clear();
                         sendBuffer.AppendChar((byte)'l');
                         sendBuffer.AppendChar((byte)2);
-                        lonInterface.SendDomain0Command(sendBuffer.Data.ToArray(), node, 0, false);
+                        lonInterface.SendDomain0Command(sendBuffer.Data.ToArray(), node, LonInterface.UNACK_REPEADTED, false);
 
                         // Gives the node time after the last command before data records are sent.
                         Thread.Sleep(3000);
@@ -118,7 +118,7 @@ namespace Bravorio.Communication.LonDriverModule
                                     downloadBuffer.AppendChar(lineLength);
                                     downloadBuffer.AppendChar((byte)0);
                                     downloadBuffer.AppendData(dataBuffer.ReadData(lineLength));
-                                    lonInterface.SendDomain0Command(downloadBuffer.Data.ToArray(), node, 3, true);
+                                    lonInterface.SendDomain0Command(downloadBuffer.Data.ToArray(), node, LonInterface.REQUEST, true);
                                     Thread.Yield();
                                 }
                                 else
@@ -129,7 +129,7 @@ namespace Bravorio.Communication.LonDriverModule
                                     sendBuffer.AppendChar((byte)'l');
                                     sendBuffer.AppendChar((byte)2);
 
-                                    lonInterface.SendDomain0Command(sendBuffer.Data.ToArray(), node, 0, false);
+                                    lonInterface.SendDomain0Command(sendBuffer.Data.ToArray(), node, LonInterface.UNACK_REPEADTED, false);
 
                                     Thread.Sleep(2000);
                                 }
@@ -143,23 +143,23 @@ namespace Bravorio.Communication.LonDriverModule
                         sendBuffer.Clear();
                         sendBuffer.AppendChar((byte)'o');
                         sendBuffer.AppendChar((byte)1);
-                        lonInterface.SendDomain0Command(sendBuffer.Data.ToArray(), node, 3, true);
+                        lonInterface.SendDomain0Command(sendBuffer.Data.ToArray(), node, LonInterface.REQUEST, true);
 
                         sendBuffer.Clear();
                         sendBuffer.AppendChar((byte)'l');
                         sendBuffer.AppendChar((byte)3);
                         sendBuffer.AppendChar((byte)4);
-                        lonInterface.SendDomain0Command(sendBuffer.Data.ToArray(), node, 3, true);
+                        lonInterface.SendDomain0Command(sendBuffer.Data.ToArray(), node, LonInterface.REQUEST, true);
 
                         sendBuffer.Clear();
                         sendBuffer.AppendChar((byte)'l');
                         sendBuffer.AppendChar((byte)1);
-                        lonInterface.SendDomain0Command(sendBuffer.Data.ToArray(), node, 2, true);
+                        lonInterface.SendDomain0Command(sendBuffer.Data.ToArray(), node, LonInterface.ACKNOWLEDGED, true);
 
                         sendBuffer.Clear();
                         sendBuffer.AppendChar((byte)'l');
                         sendBuffer.AppendChar((byte)2);
-                        lonInterface.SendDomain0Command(sendBuffer.Data.ToArray(), node, 0, false);
+                        lonInterface.SendDomain0Command(sendBuffer.Data.ToArray(), node, LonInterface.UNACK_REPEADTED, false);
 
                         LoaderStatus.Status = LoaderStatusType.Done;
                         FireStatusChanged();

@@ -175,7 +175,7 @@ namespace Bravorio.Communication.LonDriverModule
                 buffAddrTable.AppendCardinal(2002);
                 buffAddrTable.AppendCardinal(0x00FF);
                 buffAddrTable.AppendStringASCII("pamela");
-                syncObject.Comm.SendLonMessage(buffAddrTable.Data.ToArray(), syncObject.Node, 2, false);
+                syncObject.Comm.SendLonMessage(buffAddrTable.Data.ToArray(), syncObject.Node, LonInterface.ACKNOWLEDGED, false);
                 Thread.Sleep(6000);
             }
 
@@ -214,7 +214,7 @@ namespace Bravorio.Communication.LonDriverModule
                 {
                     // This extra send is not awaited. It only wakes the device so that the real
                     // request sent by SendDownloadCommand gets an answer.
-                    syncObject.Comm.SendLonMessage(buffer.Data.ToArray(), syncObject.Node, 2, false);
+                    syncObject.Comm.SendLonMessage(buffer.Data.ToArray(), syncObject.Node, LonInterface.ACKNOWLEDGED, false);
                     // After transceiver resetting, the first message does not arrive.
                     // This sleep ensures that the attaching messages are answered well
                     Thread.Sleep(1000);
@@ -385,7 +385,7 @@ namespace Bravorio.Communication.LonDriverModule
                 if (syncObject.MessageQueue.Count == 0)
                 {
                     syncObject.MessageReceivedEvent.Reset();
-                    syncObject.Comm.SendLonMessage(message.Data.ToArray(), syncObject.Node, 2, false);
+                    syncObject.Comm.SendLonMessage(message.Data.ToArray(), syncObject.Node, LonInterface.ACKNOWLEDGED, false);
                     // The 8 s timeout bounds each wait. On timeout the loop goes round and resends
                     // the command, and it retries until a match arrives or the download is
                     // aborted.
