@@ -590,7 +590,7 @@ namespace Bravorio.Communication.LonDriverModule
             if (isMsgCompleted) // this is for return recognition of the est 3150 module
             {
 
-                if ((ByteAt(receivedData, 3) & 16) > 0)//handling of completion flags not neccessary 3150 gold donates completion
+                if ((ByteAt(receivedData, 3) & (int)LonDriverConstants.CompletionType.MsgSucceeds) > 0)//handling of completion flags not neccessary 3150 gold donates completion
                 {
                     if (curDevice != null)
                     {
@@ -606,7 +606,7 @@ namespace Bravorio.Communication.LonDriverModule
                         }
                     }
                 }
-                else if ((ByteAt(receivedData, 3) & 32) > 0)//handling of failure flags not neccessary 3150 gold donates completion
+                else if ((ByteAt(receivedData, 3) & (int)LonDriverConstants.CompletionType.MsgFails) > 0)//handling of failure flags not neccessary 3150 gold donates completion
                 {
                     if (curDevice != null)
                     {
