@@ -245,24 +245,24 @@ namespace Bravorio.Communication.LonDriverModule
                                         {
                                             byte n = 0;
                                             byte s = 0;
-                                            int x1 = components[3].LastIndexOf('N');
-                                            int x2 = components[3].LastIndexOf('S');
+                                            int nodePos = components[3].LastIndexOf('N');
+                                            int subnetPos = components[3].LastIndexOf('S');
                                             // a name other than "<neuron string> S<subnet> N<node>" gives no device
-                                            if (x2 < 1 || x1 < x2 + 2)
+                                            if (subnetPos < 1 || nodePos < subnetPos + 2)
                                                 break;
-                                            String enaString = components[3].Substring(0, x2 - 1);
+                                            String neuronString = components[3].Substring(0, subnetPos - 1);
 
 
-                                            byte.TryParse(components[3].Substring(x1 + 1), out n);
-                                            byte.TryParse(components[3].Substring(x2 + 1, x1 - x2 - 2), out s);
+                                            byte.TryParse(components[3].Substring(nodePos + 1), out n);
+                                            byte.TryParse(components[3].Substring(subnetPos + 1, nodePos - subnetPos - 2), out s);
 
-                                            string deviceName = string.Format(CultureInfo.InvariantCulture, "{0} S{1} N{2}", enaString, s, n);
+                                            string deviceName = string.Format(CultureInfo.InvariantCulture, "{0} S{1} N{2}", neuronString, s, n);
                                             if (s > 0 && n > 0 && !lonInterface.DeviceListBySubnetNode.TryGetValue((s * 256) + n, out dev))
                                             {
                                                 dev = new LonDevice(remoteCommand.LogicalDestination, deviceName, ConnectionType.LonDevice);
                                                 dev.Node = n;
                                                 dev.Subnet = s;
-                                                dev.NeuronString = enaString;
+                                                dev.NeuronString = neuronString;
                                                 dev.ConnectionQuality = ConnectionQuality.Online;
                                                 lonInterface.DeviceListBySubnetNode.Add((s * 256) + n, dev);
                                                 lonInterface.DeviceListByDeviceID.Add(dev.ID, dev);
