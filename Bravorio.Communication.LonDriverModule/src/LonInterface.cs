@@ -206,10 +206,10 @@ namespace Bravorio.Communication.LonDriverModule
 		/// </summary>
 		public void SendDomain0Command(byte[] command, LonDevice receiver = null, byte sendType = REQUEST, bool blocking = false)
 		{
-			Domain0Command command1 = new Domain0Command(command, receiver, sendType);		
+			Domain0Command queuedCommand = new Domain0Command(command, receiver, sendType);		
 			lock (Domain0MessageQueue)
 			{
-				Domain0MessageQueue.Enqueue(command1);
+				Domain0MessageQueue.Enqueue(queuedCommand);
 			}
 			// Set after the enqueue so the sender thread finds the command when it wakes.
 			Domain0MsgPending.Set();
@@ -219,7 +219,7 @@ namespace Bravorio.Communication.LonDriverModule
 				// Domain0MsgCompleted for this command.
 				if (sendType == REQUEST || sendType == ACKNOWLEDGED)
 				{
-					command1.Completed.Wait();
+					queuedCommand.Completed.Wait();
 				}
 			}
 		}
