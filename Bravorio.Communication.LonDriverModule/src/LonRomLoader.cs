@@ -202,18 +202,18 @@ namespace Bravorio.Communication.LonDriverModule
         /// </summary>
         private bool CheckIntelHexLine(ByteBuffer data)
         {
-            byte check = 0;
+            byte sum = 0;
             int start = data.ReadCursor;
             // Runs from the current cursor over Length-1 bytes, so this is correct only when the
             // cursor is at the start.
             for (int i = 0; i < (data.Length - 1); i++)
             {
-                check += data.ReadChar();
+                sum += data.ReadChar();
             }
-            byte check2 = data.ReadChar();
-            byte chk = (byte)((~check) + 1);
+            byte targetValue = data.ReadChar();
+            byte computed = (byte)((~sum) + 1);
             data.ReadCursor = start;
-            return chk == check2;
+            return computed == targetValue;
         }
 
         public override void startLoad()
