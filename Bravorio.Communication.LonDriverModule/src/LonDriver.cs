@@ -642,14 +642,13 @@ namespace Bravorio.Communication.LonDriverModule
                         {
                             neuronId[i] = ByteAt(receivedData, i + 17);
                         }
-                        Encoding e = Encoding.ASCII;
                         for (int i = 0; i < 8; i++)
                         {
                             if (ByteAt(receivedData, i + 17 + 6) == 0)
                                 break;
                             mMessageCollector.Add(receivedData[i + 17 + 6]);
                         }
-                        string neuronString = e.GetString(mMessageCollector.ToArray());
+                        string neuronString = Encoding.ASCII.GetString(mMessageCollector.ToArray());
                         string deviceName = string.Format(CultureInfo.InvariantCulture, "{0} S{1} N{2}", neuronString, subnet, node);
                         curDevice = new LonDevice(string.Format(CultureInfo.InvariantCulture, "{0}\\{1}\\{2}\\{3}", Environment.MachineName, DriverName, sender.DeviceName, deviceName), deviceName, ConnectionType.LonDevice);
                         curDevice.Node = node;
@@ -724,14 +723,13 @@ namespace Bravorio.Communication.LonDriverModule
                                 {
                                     neuronId[i] = receivedData[i + 17];
                                 }
-                                Encoding e = Encoding.ASCII;
                                 for (int i = 0; i < 8; i++)
                                 {
                                     if (receivedData[i + 17 + 13] == 0)
                                         break;
                                     mMessageCollector.Add(receivedData[i + 17 + 13]);
                                 }
-                                string neuronString = e.GetString(mMessageCollector.ToArray());
+                                string neuronString = Encoding.ASCII.GetString(mMessageCollector.ToArray());
                                 string deviceName = string.Format(CultureInfo.InvariantCulture, "{0} S{1} N{2}", neuronString, subnet, node);
                                 LonDevice newDevice = new LonDevice(string.Format(CultureInfo.InvariantCulture, "{0}\\{1}\\{2}\\{3}", Environment.MachineName, DriverName, sender.DeviceName, deviceName), deviceName, ConnectionType.LonDevice);
                                 newDevice.Node = node;
