@@ -536,7 +536,7 @@ namespace Bravorio.Communication.LonDriverModule
             byte[] receivedData = BinaryConversions.HexStringToBytes(remoteCommand.Parameter, true, ' ');
             if (receivedData == null || receivedData.Length == 0)
                 return;
-            List<byte> mMessageCollector = new List<byte>();
+            List<byte> collectedBytes = new List<byte>();
             bool isMsgCompleted = false;
             bool est3150 = false;
             byte subnet = 0;
@@ -646,9 +646,9 @@ namespace Bravorio.Communication.LonDriverModule
                         {
                             if (ByteAt(receivedData, i + 17 + 6) == 0)
                                 break;
-                            mMessageCollector.Add(receivedData[i + 17 + 6]);
+                            collectedBytes.Add(receivedData[i + 17 + 6]);
                         }
-                        string neuronString = Encoding.ASCII.GetString(mMessageCollector.ToArray());
+                        string neuronString = Encoding.ASCII.GetString(collectedBytes.ToArray());
                         string deviceName = string.Format(CultureInfo.InvariantCulture, "{0} S{1} N{2}", neuronString, subnet, node);
                         curDevice = new LonDevice(string.Format(CultureInfo.InvariantCulture, "{0}\\{1}\\{2}\\{3}", Environment.MachineName, DriverName, sender.DeviceName, deviceName), deviceName, ConnectionType.LonDevice);
                         curDevice.Node = node;
@@ -690,7 +690,7 @@ namespace Bravorio.Communication.LonDriverModule
                     }
                     for (; i < ByteAt(receivedData, 4) && i + 16 < receivedData.Length; i++)
                     {
-                        mMessageCollector.Add(receivedData[i + 16]);
+                        collectedBytes.Add(receivedData[i + 16]);
                     }
                     lock (mLoaderList)
                     {
@@ -699,7 +699,7 @@ namespace Bravorio.Communication.LonDriverModule
                             // foreach loader - call
                             List<byte> messageCollector = new List<byte>();
                             messageCollector.Add(0x3e);
-                            messageCollector.AddRange(mMessageCollector);
+                            messageCollector.AddRange(collectedBytes);
                             foreach (BaseLonLoader curLoader in mLoaderList.Values)
                             {
                                 curLoader.ProcessLonMessage(curDevice, messageCollector.ToArray(), est3150);
@@ -707,7 +707,7 @@ namespace Bravorio.Communication.LonDriverModule
                         }
                     }
 
-                    RemoteCommand returnValue = new RemoteCommand(Environment.MachineName, curDevice.ID, isRCIFilter?"RCICommand":"Binary", BitConverter.ToString(mMessageCollector.ToArray()).Replace("-", " "), "SingleNode", "");
+                    RemoteCommand returnValue = new RemoteCommand(Environment.MachineName, curDevice.ID, isRCIFilter?"RCICommand":"Binary", BitConverter.ToString(collectedBytes.ToArray()).Replace("-", " "), "SingleNode", "");
                     mSocket.Send(returnValue.ToStream());
                 }
                 else // for initial no returning messages - doing list
@@ -727,9 +727,9 @@ namespace Bravorio.Communication.LonDriverModule
                                 {
                                     if (receivedData[i + 17 + 13] == 0)
                                         break;
-                                    mMessageCollector.Add(receivedData[i + 17 + 13]);
+                                    collectedBytes.Add(receivedData[i + 17 + 13]);
                                 }
-                                string neuronString = Encoding.ASCII.GetString(mMessageCollector.ToArray());
+                                string neuronString = Encoding.ASCII.GetString(collectedBytes.ToArray());
                                 string deviceName = string.Format(CultureInfo.InvariantCulture, "{0} S{1} N{2}", neuronString, subnet, node);
                                 LonDevice newDevice = new LonDevice(string.Format(CultureInfo.InvariantCulture, "{0}\\{1}\\{2}\\{3}", Environment.MachineName, DriverName, sender.DeviceName, deviceName), deviceName, ConnectionType.LonDevice);
                                 newDevice.Node = node;
@@ -753,18 +753,18 @@ namespace Bravorio.Communication.LonDriverModule
                                     }
                                     for (; i < ByteAt(receivedData, 4) && i + 16 < receivedData.Length; i++)
                                     {
-                                        mMessageCollector.Add(receivedData[i + 16]);
+                                        collectedBytes.Add(receivedData[i + 16]);
                                     }
                                     RemoteCommand returnValue = new RemoteCommand(Environment.MachineName, Environment.MachineName + "\\" + base.DriverName + "\\" + sender.DeviceName + "\\Unknown Device S" + subnet + " N" + node + "",
-                                        isRCIFilter ? "RCICommand" : "Binary", BitConverter.ToString(mMessageCollector.ToArray()).Replace("-", " "), "SingleNode", "");
+                                        isRCIFilter ? "RCICommand" : "Binary", BitConverter.ToString(collectedBytes.ToArray()).Replace("-", " "), "SingleNode", "");
                                     mSocket.Send(returnValue.ToStream());
                                 }
                             }
                         }
                         else
                         {
-                            mMessageCollector.AddRange(receivedData);
-                            RemoteCommand rc = new RemoteCommand(Environment.MachineName, Environment.MachineName + "\\" + base.DriverName + "\\" + sender.DeviceName + "\\" + "Domain0 BinaryCommand", "LonBinary", BitConverter.ToString(mMessageCollector.ToArray()).Replace("-", " "), "SingleNode", "");
+                            collectedBytes.AddRange(receivedData);
+                            RemoteCommand rc = new RemoteCommand(Environment.MachineName, Environment.MachineName + "\\" + base.DriverName + "\\" + sender.DeviceName + "\\" + "Domain0 BinaryCommand", "LonBinary", BitConverter.ToString(collectedBytes.ToArray()).Replace("-", " "), "SingleNode", "");
                             mSocket.Send(rc.ToStream());
                         }
                     }
@@ -772,11 +772,11 @@ namespace Bravorio.Communication.LonDriverModule
                     {
                         for (Int16 i = 0; i < ByteAt(receivedData, 4) && i + 16 < receivedData.Length; i++)
                         {
-                            mMessageCollector.Add(receivedData[i + 16]);
+                            collectedBytes.Add(receivedData[i + 16]);
                         }
                         if (sender.Initializing)
                         {
-                            receivedData = mMessageCollector.ToArray();
+                            receivedData = collectedBytes.ToArray();
                             if (receivedData.Length > 15 && receivedData[0] == 0x2a)
                             {
                                 sender.Subnet = receivedData[7];
@@ -815,10 +815,10 @@ namespace Bravorio.Communication.LonDriverModule
                                     receivedData[13] = 0xff;
                                     receivedData[14] = 0xff;
                                     receivedData[15] = 0xff;
-                                    mMessageCollector.Clear();
-                                    mMessageCollector.AddRange(receivedData);
-                                    mMessageCollector.Insert(1, (byte)1);
-                                    sender.SendLocalInterfaceMessage(mMessageCollector.ToArray());
+                                    collectedBytes.Clear();
+                                    collectedBytes.AddRange(receivedData);
+                                    collectedBytes.Insert(1, (byte)1);
+                                    sender.SendLocalInterfaceMessage(collectedBytes.ToArray());
 
                                 }
                                 else
@@ -845,7 +845,7 @@ namespace Bravorio.Communication.LonDriverModule
                         }
                         else
                         {
-                            RemoteCommand rc = new RemoteCommand(Environment.MachineName, Environment.MachineName + "\\" + base.DriverName + "\\" + sender.DeviceName, "LonBinary", BitConverter.ToString(mMessageCollector.ToArray()).Replace("-", " "), "SingleNode", "");
+                            RemoteCommand rc = new RemoteCommand(Environment.MachineName, Environment.MachineName + "\\" + base.DriverName + "\\" + sender.DeviceName, "LonBinary", BitConverter.ToString(collectedBytes.ToArray()).Replace("-", " "), "SingleNode", "");
                             mSocket.Send(rc.ToStream());
                         }
                     }
