@@ -245,24 +245,24 @@ namespace Bravorio.Communication.LonDriverModule
                                         {
                                             byte n = 0;
                                             byte s = 0;
-                                            int x1 = components[3].LastIndexOf('N');
-                                            int x2 = components[3].LastIndexOf('S');
+                                            int nodePos = components[3].LastIndexOf('N');
+                                            int subnetPos = components[3].LastIndexOf('S');
                                             // a name other than "<neuron string> S<subnet> N<node>" gives no device
-                                            if (x2 < 1 || x1 < x2 + 2)
+                                            if (subnetPos < 1 || nodePos < subnetPos + 2)
                                                 break;
-                                            String enaString = components[3].Substring(0, x2 - 1);
+                                            String neuronString = components[3].Substring(0, subnetPos - 1);
 
 
-                                            byte.TryParse(components[3].Substring(x1 + 1), out n);
-                                            byte.TryParse(components[3].Substring(x2 + 1, x1 - x2 - 2), out s);
+                                            byte.TryParse(components[3].Substring(nodePos + 1), out n);
+                                            byte.TryParse(components[3].Substring(subnetPos + 1, nodePos - subnetPos - 2), out s);
 
-                                            string deviceName = string.Format(CultureInfo.InvariantCulture, "{0} S{1} N{2}", enaString, s, n);
+                                            string deviceName = string.Format(CultureInfo.InvariantCulture, "{0} S{1} N{2}", neuronString, s, n);
                                             if (s > 0 && n > 0 && !lonInterface.DeviceListBySubnetNode.TryGetValue((s * 256) + n, out dev))
                                             {
                                                 dev = new LonDevice(remoteCommand.LogicalDestination, deviceName, ConnectionType.LonDevice);
                                                 dev.Node = n;
                                                 dev.Subnet = s;
-                                                dev.NeuronString = enaString;
+                                                dev.NeuronString = neuronString;
                                                 dev.ConnectionQuality = ConnectionQuality.Online;
                                                 lonInterface.DeviceListBySubnetNode.Add((s * 256) + n, dev);
                                                 lonInterface.DeviceListByDeviceID.Add(dev.ID, dev);
@@ -272,7 +272,7 @@ namespace Bravorio.Communication.LonDriverModule
                                         if (dev != null && dev.ConnectionQuality != ConnectionQuality.Offline)
                                         {
                                             // send with retries
-                                            lonInterface.SendLonMessage(commandData, dev, 2, false);
+                                            lonInterface.SendLonMessage(commandData, dev, LonInterface.ACKNOWLEDGED, false);
                                         }
                                         break;
                                     case "BroadCast":
@@ -536,18 +536,18 @@ namespace Bravorio.Communication.LonDriverModule
             byte[] receivedData = BinaryConversions.HexStringToBytes(remoteCommand.Parameter, true, ' ');
             if (receivedData == null || receivedData.Length == 0)
                 return;
-            List<byte> mMessageCollector = new List<byte>();
+            List<byte> collectedBytes = new List<byte>();
             bool isMsgCompleted = false;
             bool est3150 = false;
-            byte nodeByte = 0;
-            byte subByte = 0;
-            int isDomain0 = 1;
+            byte subnet = 0;
+            byte node = 0;
+            int domainIndex = 1;
 
             if ((receivedData[0] & 15) == 8) // handling for service pin message - only will get this on EST3150 module
             {
-                nodeByte = ByteAt(receivedData, 6);              // the 3150 serivce pin message only comes back as 8b 80 B1 // parameter
-                subByte = (byte)(ByteAt(receivedData, 7) & 127); // the 3150 serivce pin message only comes back as 8b 80 B1 // parameter
-                isDomain0 = (ByteAt(receivedData, 7) & 128) > 0 ? 1 : 0;
+                subnet = ByteAt(receivedData, 6);              // the 3150 serivce pin message only comes back as 8b 80 B1 // parameter
+                node = (byte)(ByteAt(receivedData, 7) & 127); // the 3150 serivce pin message only comes back as 8b 80 B1 // parameter
+                domainIndex = (ByteAt(receivedData, 7) & 128) > 0 ? 1 : 0;
             }
             else if ((receivedData[0] & 15) == 6) // determine service pin message
             {
@@ -565,32 +565,32 @@ namespace Bravorio.Communication.LonDriverModule
                     int len = ByteAt(receivedData, 5) & 0x3f;
                     if (len == 1)
                     {
-                        subByte = (byte)(ByteAt(receivedData, 6) & 127);
-                        nodeByte = ByteAt(receivedData, 9);
+                        node = (byte)(ByteAt(receivedData, 6) & 127);
+                        subnet = ByteAt(receivedData, 9);
                     }
-                    isDomain0 = (ByteAt(receivedData, 6) & 128) > 0 ? 1 : 0;
+                    domainIndex = (ByteAt(receivedData, 6) & 128) > 0 ? 1 : 0;
                 }
                 else
                 {
-                    nodeByte = ByteAt(receivedData, 6);
-                    subByte = (byte)(ByteAt(receivedData, 7) & 127);
-                    isDomain0 = (ByteAt(receivedData, 7) & 128) > 0 ? 1 : 0;
+                    subnet = ByteAt(receivedData, 6);
+                    node = (byte)(ByteAt(receivedData, 7) & 127);
+                    domainIndex = (ByteAt(receivedData, 7) & 128) > 0 ? 1 : 0;
                     est3150 = true;
                 }
             }
             LonDevice curDevice = null;
-            if (isDomain0 == 0)
+            if (domainIndex == 0)
             {
                 curDevice = sender.CurrentDomain0Device;
                 sender.Domain0MsgCompleted.Set();
             }
-            else if (nodeByte != 0 && subByte != 0)
-                sender.DeviceListBySubnetNode.TryGetValue(nodeByte * 256 + subByte, out curDevice);
+            else if (subnet != 0 && node != 0)
+                sender.DeviceListBySubnetNode.TryGetValue(subnet * 256 + node, out curDevice);
 
             if (isMsgCompleted) // this is for return recognition of the est 3150 module
             {
 
-                if ((ByteAt(receivedData, 3) & 16) > 0)//handling of completion flags not neccessary 3150 gold donates completion
+                if ((ByteAt(receivedData, 3) & (int)LonDriverConstants.CompletionType.MsgSucceeds) > 0)//handling of completion flags not neccessary 3150 gold donates completion
                 {
                     if (curDevice != null)
                     {
@@ -606,7 +606,7 @@ namespace Bravorio.Communication.LonDriverModule
                         }
                     }
                 }
-                else if ((ByteAt(receivedData, 3) & 32) > 0)//handling of failure flags not neccessary 3150 gold donates completion
+                else if ((ByteAt(receivedData, 3) & (int)LonDriverConstants.CompletionType.MsgFails) > 0)//handling of failure flags not neccessary 3150 gold donates completion
                 {
                     if (curDevice != null)
                     {
@@ -642,24 +642,23 @@ namespace Bravorio.Communication.LonDriverModule
                         {
                             neuronId[i] = ByteAt(receivedData, i + 17);
                         }
-                        Encoding e = Encoding.ASCII;
                         for (int i = 0; i < 8; i++)
                         {
                             if (ByteAt(receivedData, i + 17 + 6) == 0)
                                 break;
-                            mMessageCollector.Add(receivedData[i + 17 + 6]);
+                            collectedBytes.Add(receivedData[i + 17 + 6]);
                         }
-                        string neuronString = e.GetString(mMessageCollector.ToArray());
-                        string deviceName = string.Format(CultureInfo.InvariantCulture, "{0} S{1} N{2}", neuronString, nodeByte, subByte);
+                        string neuronString = Encoding.ASCII.GetString(collectedBytes.ToArray());
+                        string deviceName = string.Format(CultureInfo.InvariantCulture, "{0} S{1} N{2}", neuronString, subnet, node);
                         curDevice = new LonDevice(string.Format(CultureInfo.InvariantCulture, "{0}\\{1}\\{2}\\{3}", Environment.MachineName, DriverName, sender.DeviceName, deviceName), deviceName, ConnectionType.LonDevice);
-                        curDevice.Node = subByte;
-                        curDevice.Subnet = nodeByte;
+                        curDevice.Node = node;
+                        curDevice.Subnet = subnet;
                         curDevice.NeuronString = neuronString;
                         curDevice.NeuronID = neuronId;
 
-                        if (nodeByte != 0 && subByte != 0)
+                        if (subnet != 0 && node != 0)
                         {
-                            sender.DeviceListBySubnetNode.Add((nodeByte * 256) + subByte, curDevice);
+                            sender.DeviceListBySubnetNode.Add((subnet * 256) + node, curDevice);
                             sender.DeviceListByDeviceID.Add(curDevice.ID, curDevice);
                         }
                         else
@@ -674,7 +673,7 @@ namespace Bravorio.Communication.LonDriverModule
                             }
                         }
                     }
-                    sender.SendModeOff(nodeByte, subByte);
+                    sender.SendModeOff(subnet, node);
                     sender.SendQueryID();
                 }
                 else if (curDevice != null) // if we can decode node then send data back
@@ -691,7 +690,7 @@ namespace Bravorio.Communication.LonDriverModule
                     }
                     for (; i < ByteAt(receivedData, 4) && i + 16 < receivedData.Length; i++)
                     {
-                        mMessageCollector.Add(receivedData[i + 16]);
+                        collectedBytes.Add(receivedData[i + 16]);
                     }
                     lock (mLoaderList)
                     {
@@ -700,7 +699,7 @@ namespace Bravorio.Communication.LonDriverModule
                             // foreach loader - call
                             List<byte> messageCollector = new List<byte>();
                             messageCollector.Add(0x3e);
-                            messageCollector.AddRange(mMessageCollector);
+                            messageCollector.AddRange(collectedBytes);
                             foreach (BaseLonLoader curLoader in mLoaderList.Values)
                             {
                                 curLoader.ProcessLonMessage(curDevice, messageCollector.ToArray(), est3150);
@@ -708,14 +707,14 @@ namespace Bravorio.Communication.LonDriverModule
                         }
                     }
 
-                    RemoteCommand returnValue = new RemoteCommand(Environment.MachineName, curDevice.ID, isRCIFilter?"RCICommand":"Binary", BitConverter.ToString(mMessageCollector.ToArray()).Replace("-", " "), "SingleNode", "");
+                    RemoteCommand returnValue = new RemoteCommand(Environment.MachineName, curDevice.ID, isRCIFilter?"RCICommand":"Binary", BitConverter.ToString(collectedBytes.ToArray()).Replace("-", " "), "SingleNode", "");
                     mSocket.Send(returnValue.ToStream());
                 }
                 else // for initial no returning messages - doing list
                 {
-                    if (nodeByte > 0 && subByte > 0)
+                    if (subnet > 0 && node > 0)
                     {
-                        if (isDomain0 == 1)
+                        if (domainIndex == 1)
                         {
                             if (receivedData.Length == 38 && receivedData[16] == 0x2d)
                             {
@@ -724,28 +723,27 @@ namespace Bravorio.Communication.LonDriverModule
                                 {
                                     neuronId[i] = receivedData[i + 17];
                                 }
-                                Encoding e = Encoding.ASCII;
                                 for (int i = 0; i < 8; i++)
                                 {
                                     if (receivedData[i + 17 + 13] == 0)
                                         break;
-                                    mMessageCollector.Add(receivedData[i + 17 + 13]);
+                                    collectedBytes.Add(receivedData[i + 17 + 13]);
                                 }
-                                string neuronString = e.GetString(mMessageCollector.ToArray());
-                                string deviceName = string.Format(CultureInfo.InvariantCulture, "{0} S{1} N{2}", neuronString, nodeByte, subByte);
+                                string neuronString = Encoding.ASCII.GetString(collectedBytes.ToArray());
+                                string deviceName = string.Format(CultureInfo.InvariantCulture, "{0} S{1} N{2}", neuronString, subnet, node);
                                 LonDevice newDevice = new LonDevice(string.Format(CultureInfo.InvariantCulture, "{0}\\{1}\\{2}\\{3}", Environment.MachineName, DriverName, sender.DeviceName, deviceName), deviceName, ConnectionType.LonDevice);
-                                newDevice.Node = subByte;
-                                newDevice.Subnet = nodeByte;
+                                newDevice.Node = node;
+                                newDevice.Subnet = subnet;
                                 newDevice.NeuronString = neuronString;
                                 newDevice.NeuronID = neuronId;
-                                sender.DeviceListBySubnetNode.Add((nodeByte * 256) + subByte, newDevice);
+                                sender.DeviceListBySubnetNode.Add((subnet * 256) + node, newDevice);
                                 sender.DeviceListByDeviceID.Add(newDevice.ID, newDevice);
                             }
                             else
                             {
                                 if (!est3150)
                                 {
-                                    sender.SendIDRequest(nodeByte, subByte);
+                                    sender.SendIDRequest(subnet, node);
                                     bool isRCIFilter = false;
                                     Int16 i = 0;
                                     if (ByteAt(receivedData, 16) == 0x3e)
@@ -755,18 +753,18 @@ namespace Bravorio.Communication.LonDriverModule
                                     }
                                     for (; i < ByteAt(receivedData, 4) && i + 16 < receivedData.Length; i++)
                                     {
-                                        mMessageCollector.Add(receivedData[i + 16]);
+                                        collectedBytes.Add(receivedData[i + 16]);
                                     }
-                                    RemoteCommand returnValue = new RemoteCommand(Environment.MachineName, Environment.MachineName + "\\" + base.DriverName + "\\" + sender.DeviceName + "\\Unknown Device S" + nodeByte + " N" + subByte + "",
-                                        isRCIFilter ? "RCICommand" : "Binary", BitConverter.ToString(mMessageCollector.ToArray()).Replace("-", " "), "SingleNode", "");
+                                    RemoteCommand returnValue = new RemoteCommand(Environment.MachineName, Environment.MachineName + "\\" + base.DriverName + "\\" + sender.DeviceName + "\\Unknown Device S" + subnet + " N" + node + "",
+                                        isRCIFilter ? "RCICommand" : "Binary", BitConverter.ToString(collectedBytes.ToArray()).Replace("-", " "), "SingleNode", "");
                                     mSocket.Send(returnValue.ToStream());
                                 }
                             }
                         }
                         else
                         {
-                            mMessageCollector.AddRange(receivedData);
-                            RemoteCommand rc = new RemoteCommand(Environment.MachineName, Environment.MachineName + "\\" + base.DriverName + "\\" + sender.DeviceName + "\\" + "Domain0 BinaryCommand", "LonBinary", BitConverter.ToString(mMessageCollector.ToArray()).Replace("-", " "), "SingleNode", "");
+                            collectedBytes.AddRange(receivedData);
+                            RemoteCommand rc = new RemoteCommand(Environment.MachineName, Environment.MachineName + "\\" + base.DriverName + "\\" + sender.DeviceName + "\\" + "Domain0 BinaryCommand", "LonBinary", BitConverter.ToString(collectedBytes.ToArray()).Replace("-", " "), "SingleNode", "");
                             mSocket.Send(rc.ToStream());
                         }
                     }
@@ -774,11 +772,11 @@ namespace Bravorio.Communication.LonDriverModule
                     {
                         for (Int16 i = 0; i < ByteAt(receivedData, 4) && i + 16 < receivedData.Length; i++)
                         {
-                            mMessageCollector.Add(receivedData[i + 16]);
+                            collectedBytes.Add(receivedData[i + 16]);
                         }
                         if (sender.Initializing)
                         {
-                            receivedData = mMessageCollector.ToArray();
+                            receivedData = collectedBytes.ToArray();
                             if (receivedData.Length > 15 && receivedData[0] == 0x2a)
                             {
                                 sender.Subnet = receivedData[7];
@@ -817,10 +815,10 @@ namespace Bravorio.Communication.LonDriverModule
                                     receivedData[13] = 0xff;
                                     receivedData[14] = 0xff;
                                     receivedData[15] = 0xff;
-                                    mMessageCollector.Clear();
-                                    mMessageCollector.AddRange(receivedData);
-                                    mMessageCollector.Insert(1, (byte)1);
-                                    sender.SendLocalInterfaceMessage(mMessageCollector.ToArray());
+                                    collectedBytes.Clear();
+                                    collectedBytes.AddRange(receivedData);
+                                    collectedBytes.Insert(1, (byte)1);
+                                    sender.SendLocalInterfaceMessage(collectedBytes.ToArray());
 
                                 }
                                 else
@@ -847,7 +845,7 @@ namespace Bravorio.Communication.LonDriverModule
                         }
                         else
                         {
-                            RemoteCommand rc = new RemoteCommand(Environment.MachineName, Environment.MachineName + "\\" + base.DriverName + "\\" + sender.DeviceName, "LonBinary", BitConverter.ToString(mMessageCollector.ToArray()).Replace("-", " "), "SingleNode", "");
+                            RemoteCommand rc = new RemoteCommand(Environment.MachineName, Environment.MachineName + "\\" + base.DriverName + "\\" + sender.DeviceName, "LonBinary", BitConverter.ToString(collectedBytes.ToArray()).Replace("-", " "), "SingleNode", "");
                             mSocket.Send(rc.ToStream());
                         }
                     }
