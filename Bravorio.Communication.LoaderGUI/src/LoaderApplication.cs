@@ -543,8 +543,8 @@ namespace Bravorio.Communication.LoaderGUI
                             else
                             {
                                 RCIGetVersionDescriptor cmd = (RCIGetVersionDescriptor)RCILibrary.GetInstance().CreateRCICommand(cRciVersionDescriptor, true, false);
-                                RemoteCommand getVersion3 = new RemoteCommand(receivedCommand.LogicalSource, mCommServiceConnection.ClientID, "RCICommand", cmd.SerializeToCSString(), "SingleNode", "");
-                                mCommServiceConnection.Send(getVersion3);
+                                RemoteCommand descriptorCmd = new RemoteCommand(receivedCommand.LogicalSource, mCommServiceConnection.ClientID, "RCICommand", cmd.SerializeToCSString(), "SingleNode", "");
+                                mCommServiceConnection.Send(descriptorCmd);
                             }
                         }
                     }
@@ -909,19 +909,19 @@ namespace Bravorio.Communication.LoaderGUI
             // One command object is reused and serialized three times, each time after its
             // function has been changed. Each message is serialized before the next change, so the
             // three requests differ.
-            RCIGetVersion getVersion1 = (RCIGetVersion)RCILibrary.GetInstance().CreateRCICommand(cRciVersionStandard, true, false);
-            getVersion1.Enquiry.Function = RCIGetVersion.FunctionEnum.VersionEnquiry;
-            RemoteCommand getVersionCmd1 = new RemoteCommand(deviceID, mCommServiceConnection.ClientID, "RCICommand", getVersion1.SerializeToCSString(), "SingleNode", "");
-            getVersion1.Enquiry.Function = RCIGetVersion.FunctionEnum.ProgramNameEnquiry;
-            RemoteCommand getVersionCmd2 = new RemoteCommand(deviceID, mCommServiceConnection.ClientID, "RCICommand", getVersion1.SerializeToCSString(), "SingleNode", "");
-            getVersion1.Enquiry.Function = RCIGetVersion.FunctionEnum.BuildDateEnquiry;
-            RemoteCommand getVersionCmd3 = new RemoteCommand(deviceID, mCommServiceConnection.ClientID, "RCICommand", getVersion1.SerializeToCSString(), "SingleNode", "");
+            RCIGetVersion getVersion = (RCIGetVersion)RCILibrary.GetInstance().CreateRCICommand(cRciVersionStandard, true, false);
+            getVersion.Enquiry.Function = RCIGetVersion.FunctionEnum.VersionEnquiry;
+            RemoteCommand versionCmd = new RemoteCommand(deviceID, mCommServiceConnection.ClientID, "RCICommand", getVersion.SerializeToCSString(), "SingleNode", "");
+            getVersion.Enquiry.Function = RCIGetVersion.FunctionEnum.ProgramNameEnquiry;
+            RemoteCommand programNameCmd = new RemoteCommand(deviceID, mCommServiceConnection.ClientID, "RCICommand", getVersion.SerializeToCSString(), "SingleNode", "");
+            getVersion.Enquiry.Function = RCIGetVersion.FunctionEnum.BuildDateEnquiry;
+            RemoteCommand buildDateCmd = new RemoteCommand(deviceID, mCommServiceConnection.ClientID, "RCICommand", getVersion.SerializeToCSString(), "SingleNode", "");
             RCIGetVersionDescriptor descriptor = (RCIGetVersionDescriptor)RCILibrary.GetInstance().CreateRCICommand(cRciVersionDescriptor, true, false);
-            RemoteCommand getVersion = new RemoteCommand(deviceID, mCommServiceConnection.ClientID, "RCICommand", descriptor.SerializeToCSString(), "SingleNode", "");
-            mCommServiceConnection.Send(getVersionCmd1);
-            mCommServiceConnection.Send(getVersionCmd2);
-            mCommServiceConnection.Send(getVersionCmd3);
-            mCommServiceConnection.Send(getVersion);
+            RemoteCommand descriptorCmd = new RemoteCommand(deviceID, mCommServiceConnection.ClientID, "RCICommand", descriptor.SerializeToCSString(), "SingleNode", "");
+            mCommServiceConnection.Send(versionCmd);
+            mCommServiceConnection.Send(programNameCmd);
+            mCommServiceConnection.Send(buildDateCmd);
+            mCommServiceConnection.Send(descriptorCmd);
         }
 
         private void CreateDefaultDescriptors()
