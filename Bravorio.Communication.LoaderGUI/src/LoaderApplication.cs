@@ -411,8 +411,8 @@ namespace Bravorio.Communication.LoaderGUI
 
                     if (cmdObj is RCIGetVersion)
                     {
-                        RCIGetVersion v1 = (RCIGetVersion)cmdObj;
-                        RCIGetVersion.FunctionEnum func = v1.EnquiryAndAcknowledge.Function;
+                        RCIGetVersion versionReply = (RCIGetVersion)cmdObj;
+                        RCIGetVersion.FunctionEnum func = versionReply.EnquiryAndAcknowledge.Function;
                         switch (func)
                         {
                             case RCIGetVersion.FunctionEnum.VersionEnquiry:
@@ -420,9 +420,9 @@ namespace Bravorio.Communication.LoaderGUI
                                 // '1', '2' and '3' give "1.23".
                                 node.Version = string.Format(
                                     "{0}.{1}{2}",
-                                    new String(Encoding.ASCII.GetChars(new byte[] { v1.EnquiryAndAcknowledge.Version.VersionReleaseSubrelease.Version })),
-                                    new String(Encoding.ASCII.GetChars(new byte[] { v1.EnquiryAndAcknowledge.Version.VersionReleaseSubrelease.Release })),
-                                    new String(Encoding.ASCII.GetChars(new byte[] { v1.EnquiryAndAcknowledge.Version.VersionReleaseSubrelease.Subrelease })));
+                                    new String(Encoding.ASCII.GetChars(new byte[] { versionReply.EnquiryAndAcknowledge.Version.VersionReleaseSubrelease.Version })),
+                                    new String(Encoding.ASCII.GetChars(new byte[] { versionReply.EnquiryAndAcknowledge.Version.VersionReleaseSubrelease.Release })),
+                                    new String(Encoding.ASCII.GetChars(new byte[] { versionReply.EnquiryAndAcknowledge.Version.VersionReleaseSubrelease.Subrelease })));
                                 if (LoaderObjectList.ContainsKey(node.DeviceName))
                                 {
 
@@ -464,13 +464,13 @@ namespace Bravorio.Communication.LoaderGUI
                                 }
                                 break;
                             case RCIGetVersion.FunctionEnum.ProgramNameEnquiry:
-                                node.ProgramName = v1.EnquiryAndAcknowledge.Version.ProgramName.ProgramName;
+                                node.ProgramName = versionReply.EnquiryAndAcknowledge.Version.ProgramName.ProgramName;
 
                                 if (!node.Parent.Values.Any(x => String.IsNullOrEmpty(x.ProgramName) || !x.ProgramName.Equals(node.ProgramName)))
                                     node.Parent.ProgramName = node.ProgramName;
                                 break;
                             case RCIGetVersion.FunctionEnum.BuildDateEnquiry:
-                                node.BuildDate = v1.EnquiryAndAcknowledge.Version.BuildDate.BuildTimeStamp;
+                                node.BuildDate = versionReply.EnquiryAndAcknowledge.Version.BuildDate.BuildTimeStamp;
                                 if (LoaderObjectList.ContainsKey(node.DeviceName))
                                 {
                                     DeviceDescriptor desc = LoaderObjectList[node.DeviceName];
@@ -513,14 +513,14 @@ namespace Bravorio.Communication.LoaderGUI
                     }
                     else if (cmdObj is RCIGetVersionDescriptor)
                     {
-                        RCIGetVersionDescriptor d1 = (RCIGetVersionDescriptor)cmdObj;
+                        RCIGetVersionDescriptor descriptorReply = (RCIGetVersionDescriptor)cmdObj;
                         // Replies of three bytes or fewer are ignored.
-                        if (d1.BinaryLength > 3)
+                        if (descriptorReply.BinaryLength > 3)
                         {
                             // A false result sends another descriptor request to the same device,
                             // so a multi-part descriptor is pulled one message at a time until it
                             // reports complete.
-                            if (node.ProcessVersionDescriptorMessage(d1))
+                            if (node.ProcessVersionDescriptorMessage(descriptorReply))
                             {
                                 if (node.VersionDescriptor != null)
                                 {
