@@ -766,18 +766,18 @@ namespace Bravorio.Communication.LoaderGUI
                         if (node.VersionDescriptor != null)
                         {
                             SubVersionComponent subCom = node.VersionDescriptor.GetSubComponent(componentName);
-                            VersionComponent cocoon;
+                            VersionComponent component;
                             // When the descriptor has no subcomponent of this name, the device's
                             // top-level descriptor is used instead.
                             if (subCom == null)
-                                cocoon = node.VersionDescriptor;
+                                component = node.VersionDescriptor;
                             else
-                                cocoon = subCom.Component;
+                                component = subCom.Component;
 
 
-                            node.Version = cocoon.Version;
-                            node.ProgramName = cocoon.Name + " " + cocoon.Variant;
-                            node.BuildDate = cocoon.BuildDate;
+                            node.Version = component.Version;
+                            node.ProgramName = component.Name + " " + component.Variant;
+                            node.BuildDate = component.BuildDate;
 
                             // The common values start with the first device that has a descriptor.
                             // Any difference afterwards turns that value into an empty string for
@@ -798,13 +798,13 @@ namespace Bravorio.Communication.LoaderGUI
 
                             // The download object whose ObjectID matches the component is used;
                             // otherwise the first one.
-                            DownloadObject dla = descriptor.DownloadObjects[0];
+                            DownloadObject downloadObject = descriptor.DownloadObjects[0];
                             if (descriptor.DownloadObjects.Any(x => x.ObjectID.Equals(componentName)))
-                                dla = descriptor.DownloadObjects.First(x => x.ObjectID.Equals(componentName));
+                                downloadObject = descriptor.DownloadObjects.First(x => x.ObjectID.Equals(componentName));
                             // No application is chosen before a build date reply of the family, so
                             // there is no newest version to compare with yet.
-                            if (dla.AppDescriptorQueue.Count > 0)
-                                node.IsUpToDate = node.Version.Equals(dla.GetNewestVersionForNode(node)?.VersionID);
+                            if (downloadObject.AppDescriptorQueue.Count > 0)
+                                node.IsUpToDate = node.Version.Equals(downloadObject.GetNewestVersionForNode(node)?.VersionID);
                             node.Parent.IsUpToDate = node.Parent.Values.All(x => x.IsUpToDate);
                             node.Parent.Parent.IsUpToDate = node.Parent.Parent.Values.All(x => x.IsUpToDate);
                         }
