@@ -871,7 +871,7 @@ namespace Bravorio.Communication.LoaderGUI
             mCommServiceConnection.Send(cmd);
         }
 
-        private AppDescriptor selectDefaultAppByFilter(ApplicationFilterType applicationFilterType, LoaderDeviceNode selectedNodesList, List<AppDescriptor> applicationList)
+        private AppDescriptor selectDefaultAppByFilter(ApplicationFilterType applicationFilterType, LoaderDeviceNode node, List<AppDescriptor> applicationList)
         {
             AppDescriptor desc = null;
 
@@ -885,12 +885,12 @@ namespace Bravorio.Communication.LoaderGUI
                         desc = applicationList.First(x => Properties.Settings.Default.Language.Equals(x.FilterValue));
                         break;
                     case ApplicationFilterType.ProgramName:
-                        desc = applicationList.First(x => selectedNodesList.ProgramName.Contains(x.FilterValue));
+                        desc = applicationList.First(x => node.ProgramName.Contains(x.FilterValue));
                         break;
                     case ApplicationFilterType.VersionIsM:
                         // The filter values compared are the strings "True" and "False", chosen by
                         // whether the version starts with 'M'.
-                        bool isMilitaryVersion = selectedNodesList.Version[0].Equals('M');
+                        bool isMilitaryVersion = node.Version[0].Equals('M');
                         desc = applicationList.First(x => x.FilterValue.Equals((isMilitaryVersion) ? "True" : "False"));
                         break;
                     default:
