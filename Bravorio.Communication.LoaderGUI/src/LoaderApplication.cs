@@ -118,13 +118,13 @@ namespace Bravorio.Communication.LoaderGUI
                         String deviceFamilyString = tokens[2] + "\\" + familyId;
                         // The interface row must come earlier in the list than its devices;
                         // otherwise this indexer throws for an unknown interface.
-                        LoaderDeviceNode newInterface = DeviceContainer[tokens[2]];
-                        LoaderDeviceNode newDeviceFamily;
+                        LoaderDeviceNode interfaceNode = DeviceContainer[tokens[2]];
+                        LoaderDeviceNode deviceFamily;
                         if (!DeviceFamilyList.ContainsKey(deviceFamilyString))
                         {
-                            LoaderDeviceNode newDeviceFamilyEntry = new LoaderDeviceNode() { DeviceID = deviceFamilyString, DeviceName = familyId, Parent = newInterface };
+                            LoaderDeviceNode newDeviceFamilyEntry = new LoaderDeviceNode() { DeviceID = deviceFamilyString, DeviceName = familyId, Parent = interfaceNode };
                             DeviceFamilyList.Add(deviceFamilyString, newDeviceFamilyEntry);
-                            newInterface.Add(deviceFamilyString, newDeviceFamilyEntry);
+                            interfaceNode.Add(deviceFamilyString, newDeviceFamilyEntry);
                         }
 
                         // Controller families are only flagged when the last interface seen was
@@ -136,9 +136,9 @@ namespace Bravorio.Communication.LoaderGUI
                                 isController = true;
                         }
 
-                        newDeviceFamily = newInterface[deviceFamilyString];
-                        LoaderDeviceNode newDeviceEntry = new LoaderDeviceNode() { DeviceID = deviceId, DeviceName = familyId, Subnet = subnetID, Node = nodeID, Parent = newDeviceFamily };
-                        newDeviceFamily.Add(deviceId, newDeviceEntry);
+                        deviceFamily = interfaceNode[deviceFamilyString];
+                        LoaderDeviceNode newDeviceEntry = new LoaderDeviceNode() { DeviceID = deviceId, DeviceName = familyId, Subnet = subnetID, Node = nodeID, Parent = deviceFamily };
+                        deviceFamily.Add(deviceId, newDeviceEntry);
                         DeviceEntriesList.Add(deviceId, newDeviceEntry);
                         // Four version queries are sent per device. Their answers arrive later
                         // through OnMessageReceive, keyed by this deviceId.
