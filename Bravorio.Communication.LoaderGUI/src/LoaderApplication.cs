@@ -718,8 +718,7 @@ namespace Bravorio.Communication.LoaderGUI
                     // OnConnectionChanged. Its reply, LoaderDescriptorResponse, arrives from the
                     // logical address that later status messages use.
                     RemoteCommand loaderDescriptorCmd = new RemoteCommand("LoaderInterface", mCommServiceConnection.ClientID, "LoaderDescriptor", Convert.ToBase64String(stream.ToArray()), "SingleNode", "");
-                    byte[] sabo = loaderDescriptorCmd.ToStream();
-                    (Encoding.GetEncoding("ISO-8859-1")).GetString(sabo);
+                    (Encoding.GetEncoding("ISO-8859-1")).GetString(loaderDescriptorCmd.ToStream());
                     mCommServiceConnection.Send(loaderDescriptorCmd);
                 }
             }
@@ -737,7 +736,6 @@ namespace Bravorio.Communication.LoaderGUI
             if (PendingDownloads.Values.Any(x => x.Descriptor.Equals(download)))
             {
                 String logicalAddress = PendingDownloads.Keys.First(x => PendingDownloads[x].Descriptor.Equals(download));
-                DownloadDescriptor desc = PendingDownloads[logicalAddress];
                 RemoteCommand loaderAbort = new RemoteCommand(logicalAddress, mCommServiceConnection.ClientID, "LoaderAbort", String.Empty, "SingleNode", "");
                 mCommServiceConnection.Send(loaderAbort);
             }

@@ -563,10 +563,7 @@ namespace Bravorio.Communication.LoaderGUI
                 // update caption
                 this.mDeviceNameLabel.Text = firstname;
 
-                Bitmap bitmap = null;
-                bitmap = GetDeviceImage(firstname);
-
-                this.panelControl1.ContentImage = bitmap;
+                this.panelControl1.ContentImage = GetDeviceImage(firstname);
 
                 // process selection
                 this.LoaderApp.SelectedDevicesChanged(this.SelectedNodes, firstname);
