@@ -43,14 +43,14 @@ namespace Bravorio.Communication.LoaderGUI
             VersionDescriptor retVal = null;
             // The node's own version component is the only set of properties the required
             // properties are matched against.
-            List<Common.Version.VersionComponent> testCase = new List<Common.Version.VersionComponent>() { node.VersionDescriptor };
+            List<Common.Version.VersionComponent> nodeComponents = new List<Common.Version.VersionComponent>() { node.VersionDescriptor };
             if (AdditionalFilter == ApplicationFilterType.NoFilter)
             {
                 // The first compatible entry wins, so VersionHistory is expected newest first; a
                 // Beta entry can be returned here because release kind is not checked.
                 foreach (VersionDescriptor vd in VersionHistory)
                 {
-                    if (vd.CheckCompatibility(testCase))
+                    if (vd.CheckCompatibility(nodeComponents))
                     {
                         retVal = vd;
                         break;
