@@ -106,14 +106,14 @@ namespace Bravorio.Communication.LoaderGUI
                         // Parses the last path token, the family name followed by 'S' subnet and
                         // 'N' node. The family name ends one character before the 'S', and the
                         // subnet digits end one character before the 'N'. For "ABC_S12_N7" this
-                        // gives family "ABC", subnet 12 and node 7. A token without 'S' makes jdx
-                        // -1 and Substring throws.
-                        int idx = tokens[3].LastIndexOf('N');
-                        int jdx = tokens[3].LastIndexOf('S');
-                        String familyId = tokens[3].Substring(0, jdx - 1);
+                        // gives family "ABC", subnet 12 and node 7. A token without 'S' makes
+                        // subnetIndex -1 and Substring throws.
+                        int nodeIndex = tokens[3].LastIndexOf('N');
+                        int subnetIndex = tokens[3].LastIndexOf('S');
+                        String familyId = tokens[3].Substring(0, subnetIndex - 1);
                         byte nodeID = 0, subnetID = 0;
-                        byte.TryParse(tokens[3].Substring(idx + 1), out nodeID);
-                        byte.TryParse(tokens[3].Substring(jdx + 1, idx - jdx - 2), out subnetID);
+                        byte.TryParse(tokens[3].Substring(nodeIndex + 1), out nodeID);
+                        byte.TryParse(tokens[3].Substring(subnetIndex + 1, nodeIndex - subnetIndex - 2), out subnetID);
 
                         String deviceFamilyString = tokens[2] + "\\" + familyId;
                         // The interface row must come earlier in the list than its devices;
