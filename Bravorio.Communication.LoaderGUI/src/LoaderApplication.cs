@@ -106,25 +106,25 @@ namespace Bravorio.Communication.LoaderGUI
                         // Parses the last path token, the family name followed by 'S' subnet and
                         // 'N' node. The family name ends one character before the 'S', and the
                         // subnet digits end one character before the 'N'. For "ABC_S12_N7" this
-                        // gives family "ABC", subnet 12 and node 7. A token without 'S' makes jdx
-                        // -1 and Substring throws.
-                        int idx = tokens[3].LastIndexOf('N');
-                        int jdx = tokens[3].LastIndexOf('S');
-                        String familyId = tokens[3].Substring(0, jdx - 1);
+                        // gives family "ABC", subnet 12 and node 7. A token without 'S' makes
+                        // subnetIndex -1 and Substring throws.
+                        int nodeIndex = tokens[3].LastIndexOf('N');
+                        int subnetIndex = tokens[3].LastIndexOf('S');
+                        String familyId = tokens[3].Substring(0, subnetIndex - 1);
                         byte nodeID = 0, subnetID = 0;
-                        byte.TryParse(tokens[3].Substring(idx + 1), out nodeID);
-                        byte.TryParse(tokens[3].Substring(jdx + 1, idx - jdx - 2), out subnetID);
+                        byte.TryParse(tokens[3].Substring(nodeIndex + 1), out nodeID);
+                        byte.TryParse(tokens[3].Substring(subnetIndex + 1, nodeIndex - subnetIndex - 2), out subnetID);
 
                         String deviceFamilyString = tokens[2] + "\\" + familyId;
                         // The interface row must come earlier in the list than its devices;
                         // otherwise this indexer throws for an unknown interface.
-                        LoaderDeviceNode newInterface = DeviceContainer[tokens[2]];
-                        LoaderDeviceNode newDeviceFamily;
+                        LoaderDeviceNode interfaceNode = DeviceContainer[tokens[2]];
+                        LoaderDeviceNode deviceFamily;
                         if (!DeviceFamilyList.ContainsKey(deviceFamilyString))
                         {
-                            LoaderDeviceNode newDeviceFamilyEntry = new LoaderDeviceNode() { DeviceID = deviceFamilyString, DeviceName = familyId, Parent = newInterface };
+                            LoaderDeviceNode newDeviceFamilyEntry = new LoaderDeviceNode() { DeviceID = deviceFamilyString, DeviceName = familyId, Parent = interfaceNode };
                             DeviceFamilyList.Add(deviceFamilyString, newDeviceFamilyEntry);
-                            newInterface.Add(deviceFamilyString, newDeviceFamilyEntry);
+                            interfaceNode.Add(deviceFamilyString, newDeviceFamilyEntry);
                         }
 
                         // Controller families are only flagged when the last interface seen was
@@ -136,9 +136,9 @@ namespace Bravorio.Communication.LoaderGUI
                                 isController = true;
                         }
 
-                        newDeviceFamily = newInterface[deviceFamilyString];
-                        LoaderDeviceNode newDeviceEntry = new LoaderDeviceNode() { DeviceID = deviceId, DeviceName = familyId, Subnet = subnetID, Node = nodeID, Parent = newDeviceFamily };
-                        newDeviceFamily.Add(deviceId, newDeviceEntry);
+                        deviceFamily = interfaceNode[deviceFamilyString];
+                        LoaderDeviceNode newDeviceEntry = new LoaderDeviceNode() { DeviceID = deviceId, DeviceName = familyId, Subnet = subnetID, Node = nodeID, Parent = deviceFamily };
+                        deviceFamily.Add(deviceId, newDeviceEntry);
                         DeviceEntriesList.Add(deviceId, newDeviceEntry);
                         // Four version queries are sent per device. Their answers arrive later
                         // through OnMessageReceive, keyed by this deviceId.
@@ -411,8 +411,8 @@ namespace Bravorio.Communication.LoaderGUI
 
                     if (cmdObj is RCIGetVersion)
                     {
-                        RCIGetVersion v1 = (RCIGetVersion)cmdObj;
-                        RCIGetVersion.FunctionEnum func = v1.EnquiryAndAcknowledge.Function;
+                        RCIGetVersion versionReply = (RCIGetVersion)cmdObj;
+                        RCIGetVersion.FunctionEnum func = versionReply.EnquiryAndAcknowledge.Function;
                         switch (func)
                         {
                             case RCIGetVersion.FunctionEnum.VersionEnquiry:
@@ -420,9 +420,9 @@ namespace Bravorio.Communication.LoaderGUI
                                 // '1', '2' and '3' give "1.23".
                                 node.Version = string.Format(
                                     "{0}.{1}{2}",
-                                    new String(Encoding.ASCII.GetChars(new byte[] { v1.EnquiryAndAcknowledge.Version.VersionReleaseSubrelease.Version })),
-                                    new String(Encoding.ASCII.GetChars(new byte[] { v1.EnquiryAndAcknowledge.Version.VersionReleaseSubrelease.Release })),
-                                    new String(Encoding.ASCII.GetChars(new byte[] { v1.EnquiryAndAcknowledge.Version.VersionReleaseSubrelease.Subrelease })));
+                                    new String(Encoding.ASCII.GetChars(new byte[] { versionReply.EnquiryAndAcknowledge.Version.VersionReleaseSubrelease.Version })),
+                                    new String(Encoding.ASCII.GetChars(new byte[] { versionReply.EnquiryAndAcknowledge.Version.VersionReleaseSubrelease.Release })),
+                                    new String(Encoding.ASCII.GetChars(new byte[] { versionReply.EnquiryAndAcknowledge.Version.VersionReleaseSubrelease.Subrelease })));
                                 if (LoaderObjectList.ContainsKey(node.DeviceName))
                                 {
 
@@ -464,13 +464,13 @@ namespace Bravorio.Communication.LoaderGUI
                                 }
                                 break;
                             case RCIGetVersion.FunctionEnum.ProgramNameEnquiry:
-                                node.ProgramName = v1.EnquiryAndAcknowledge.Version.ProgramName.ProgramName;
+                                node.ProgramName = versionReply.EnquiryAndAcknowledge.Version.ProgramName.ProgramName;
 
                                 if (!node.Parent.Values.Any(x => String.IsNullOrEmpty(x.ProgramName) || !x.ProgramName.Equals(node.ProgramName)))
                                     node.Parent.ProgramName = node.ProgramName;
                                 break;
                             case RCIGetVersion.FunctionEnum.BuildDateEnquiry:
-                                node.BuildDate = v1.EnquiryAndAcknowledge.Version.BuildDate.BuildTimeStamp;
+                                node.BuildDate = versionReply.EnquiryAndAcknowledge.Version.BuildDate.BuildTimeStamp;
                                 if (LoaderObjectList.ContainsKey(node.DeviceName))
                                 {
                                     DeviceDescriptor desc = LoaderObjectList[node.DeviceName];
@@ -513,14 +513,14 @@ namespace Bravorio.Communication.LoaderGUI
                     }
                     else if (cmdObj is RCIGetVersionDescriptor)
                     {
-                        RCIGetVersionDescriptor d1 = (RCIGetVersionDescriptor)cmdObj;
+                        RCIGetVersionDescriptor descriptorReply = (RCIGetVersionDescriptor)cmdObj;
                         // Replies of three bytes or fewer are ignored.
-                        if (d1.BinaryLength > 3)
+                        if (descriptorReply.BinaryLength > 3)
                         {
                             // A false result sends another descriptor request to the same device,
                             // so a multi-part descriptor is pulled one message at a time until it
                             // reports complete.
-                            if (node.ProcessVersionDescriptorMessage(d1))
+                            if (node.ProcessVersionDescriptorMessage(descriptorReply))
                             {
                                 if (node.VersionDescriptor != null)
                                 {
@@ -543,8 +543,8 @@ namespace Bravorio.Communication.LoaderGUI
                             else
                             {
                                 RCIGetVersionDescriptor cmd = (RCIGetVersionDescriptor)RCILibrary.GetInstance().CreateRCICommand(cRciVersionDescriptor, true, false);
-                                RemoteCommand getVersion3 = new RemoteCommand(receivedCommand.LogicalSource, mCommServiceConnection.ClientID, "RCICommand", cmd.SerializeToCSString(), "SingleNode", "");
-                                mCommServiceConnection.Send(getVersion3);
+                                RemoteCommand descriptorCmd = new RemoteCommand(receivedCommand.LogicalSource, mCommServiceConnection.ClientID, "RCICommand", cmd.SerializeToCSString(), "SingleNode", "");
+                                mCommServiceConnection.Send(descriptorCmd);
                             }
                         }
                     }
@@ -718,8 +718,7 @@ namespace Bravorio.Communication.LoaderGUI
                     // OnConnectionChanged. Its reply, LoaderDescriptorResponse, arrives from the
                     // logical address that later status messages use.
                     RemoteCommand loaderDescriptorCmd = new RemoteCommand("LoaderInterface", mCommServiceConnection.ClientID, "LoaderDescriptor", Convert.ToBase64String(stream.ToArray()), "SingleNode", "");
-                    byte[] sabo = loaderDescriptorCmd.ToStream();
-                    (Encoding.GetEncoding("ISO-8859-1")).GetString(sabo);
+                    (Encoding.GetEncoding("ISO-8859-1")).GetString(loaderDescriptorCmd.ToStream());
                     mCommServiceConnection.Send(loaderDescriptorCmd);
                 }
             }
@@ -737,7 +736,6 @@ namespace Bravorio.Communication.LoaderGUI
             if (PendingDownloads.Values.Any(x => x.Descriptor.Equals(download)))
             {
                 String logicalAddress = PendingDownloads.Keys.First(x => PendingDownloads[x].Descriptor.Equals(download));
-                DownloadDescriptor desc = PendingDownloads[logicalAddress];
                 RemoteCommand loaderAbort = new RemoteCommand(logicalAddress, mCommServiceConnection.ClientID, "LoaderAbort", String.Empty, "SingleNode", "");
                 mCommServiceConnection.Send(loaderAbort);
             }
@@ -766,18 +764,18 @@ namespace Bravorio.Communication.LoaderGUI
                         if (node.VersionDescriptor != null)
                         {
                             SubVersionComponent subCom = node.VersionDescriptor.GetSubComponent(componentName);
-                            VersionComponent cocoon;
+                            VersionComponent component;
                             // When the descriptor has no subcomponent of this name, the device's
                             // top-level descriptor is used instead.
                             if (subCom == null)
-                                cocoon = node.VersionDescriptor;
+                                component = node.VersionDescriptor;
                             else
-                                cocoon = subCom.Component;
+                                component = subCom.Component;
 
 
-                            node.Version = cocoon.Version;
-                            node.ProgramName = cocoon.Name + " " + cocoon.Variant;
-                            node.BuildDate = cocoon.BuildDate;
+                            node.Version = component.Version;
+                            node.ProgramName = component.Name + " " + component.Variant;
+                            node.BuildDate = component.BuildDate;
 
                             // The common values start with the first device that has a descriptor.
                             // Any difference afterwards turns that value into an empty string for
@@ -798,13 +796,13 @@ namespace Bravorio.Communication.LoaderGUI
 
                             // The download object whose ObjectID matches the component is used;
                             // otherwise the first one.
-                            DownloadObject dla = descriptor.DownloadObjects[0];
+                            DownloadObject downloadObject = descriptor.DownloadObjects[0];
                             if (descriptor.DownloadObjects.Any(x => x.ObjectID.Equals(componentName)))
-                                dla = descriptor.DownloadObjects.First(x => x.ObjectID.Equals(componentName));
+                                downloadObject = descriptor.DownloadObjects.First(x => x.ObjectID.Equals(componentName));
                             // No application is chosen before a build date reply of the family, so
                             // there is no newest version to compare with yet.
-                            if (dla.AppDescriptorQueue.Count > 0)
-                                node.IsUpToDate = node.Version.Equals(dla.GetNewestVersionForNode(node)?.VersionID);
+                            if (downloadObject.AppDescriptorQueue.Count > 0)
+                                node.IsUpToDate = node.Version.Equals(downloadObject.GetNewestVersionForNode(node)?.VersionID);
                             node.Parent.IsUpToDate = node.Parent.Values.All(x => x.IsUpToDate);
                             node.Parent.Parent.IsUpToDate = node.Parent.Parent.Values.All(x => x.IsUpToDate);
                         }
@@ -871,7 +869,7 @@ namespace Bravorio.Communication.LoaderGUI
             mCommServiceConnection.Send(cmd);
         }
 
-        private AppDescriptor selectDefaultAppByFilter(ApplicationFilterType applicationFilterType, LoaderDeviceNode selectedNodesList, List<AppDescriptor> applicationList)
+        private AppDescriptor selectDefaultAppByFilter(ApplicationFilterType applicationFilterType, LoaderDeviceNode node, List<AppDescriptor> applicationList)
         {
             AppDescriptor desc = null;
 
@@ -885,12 +883,12 @@ namespace Bravorio.Communication.LoaderGUI
                         desc = applicationList.First(x => Properties.Settings.Default.Language.Equals(x.FilterValue));
                         break;
                     case ApplicationFilterType.ProgramName:
-                        desc = applicationList.First(x => selectedNodesList.ProgramName.Contains(x.FilterValue));
+                        desc = applicationList.First(x => node.ProgramName.Contains(x.FilterValue));
                         break;
                     case ApplicationFilterType.VersionIsM:
                         // The filter values compared are the strings "True" and "False", chosen by
                         // whether the version starts with 'M'.
-                        bool isMilitaryVersion = selectedNodesList.Version[0].Equals('M');
+                        bool isMilitaryVersion = node.Version[0].Equals('M');
                         desc = applicationList.First(x => x.FilterValue.Equals((isMilitaryVersion) ? "True" : "False"));
                         break;
                     default:
@@ -909,19 +907,19 @@ namespace Bravorio.Communication.LoaderGUI
             // One command object is reused and serialized three times, each time after its
             // function has been changed. Each message is serialized before the next change, so the
             // three requests differ.
-            RCIGetVersion getVersion1 = (RCIGetVersion)RCILibrary.GetInstance().CreateRCICommand(cRciVersionStandard, true, false);
-            getVersion1.Enquiry.Function = RCIGetVersion.FunctionEnum.VersionEnquiry;
-            RemoteCommand getVersionCmd1 = new RemoteCommand(deviceID, mCommServiceConnection.ClientID, "RCICommand", getVersion1.SerializeToCSString(), "SingleNode", "");
-            getVersion1.Enquiry.Function = RCIGetVersion.FunctionEnum.ProgramNameEnquiry;
-            RemoteCommand getVersionCmd2 = new RemoteCommand(deviceID, mCommServiceConnection.ClientID, "RCICommand", getVersion1.SerializeToCSString(), "SingleNode", "");
-            getVersion1.Enquiry.Function = RCIGetVersion.FunctionEnum.BuildDateEnquiry;
-            RemoteCommand getVersionCmd3 = new RemoteCommand(deviceID, mCommServiceConnection.ClientID, "RCICommand", getVersion1.SerializeToCSString(), "SingleNode", "");
+            RCIGetVersion getVersion = (RCIGetVersion)RCILibrary.GetInstance().CreateRCICommand(cRciVersionStandard, true, false);
+            getVersion.Enquiry.Function = RCIGetVersion.FunctionEnum.VersionEnquiry;
+            RemoteCommand versionCmd = new RemoteCommand(deviceID, mCommServiceConnection.ClientID, "RCICommand", getVersion.SerializeToCSString(), "SingleNode", "");
+            getVersion.Enquiry.Function = RCIGetVersion.FunctionEnum.ProgramNameEnquiry;
+            RemoteCommand programNameCmd = new RemoteCommand(deviceID, mCommServiceConnection.ClientID, "RCICommand", getVersion.SerializeToCSString(), "SingleNode", "");
+            getVersion.Enquiry.Function = RCIGetVersion.FunctionEnum.BuildDateEnquiry;
+            RemoteCommand buildDateCmd = new RemoteCommand(deviceID, mCommServiceConnection.ClientID, "RCICommand", getVersion.SerializeToCSString(), "SingleNode", "");
             RCIGetVersionDescriptor descriptor = (RCIGetVersionDescriptor)RCILibrary.GetInstance().CreateRCICommand(cRciVersionDescriptor, true, false);
-            RemoteCommand getVersion = new RemoteCommand(deviceID, mCommServiceConnection.ClientID, "RCICommand", descriptor.SerializeToCSString(), "SingleNode", "");
-            mCommServiceConnection.Send(getVersionCmd1);
-            mCommServiceConnection.Send(getVersionCmd2);
-            mCommServiceConnection.Send(getVersionCmd3);
-            mCommServiceConnection.Send(getVersion);
+            RemoteCommand descriptorCmd = new RemoteCommand(deviceID, mCommServiceConnection.ClientID, "RCICommand", descriptor.SerializeToCSString(), "SingleNode", "");
+            mCommServiceConnection.Send(versionCmd);
+            mCommServiceConnection.Send(programNameCmd);
+            mCommServiceConnection.Send(buildDateCmd);
+            mCommServiceConnection.Send(descriptorCmd);
         }
 
         private void CreateDefaultDescriptors()
