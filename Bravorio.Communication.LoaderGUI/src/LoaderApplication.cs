@@ -718,7 +718,6 @@ namespace Bravorio.Communication.LoaderGUI
                     // OnConnectionChanged. Its reply, LoaderDescriptorResponse, arrives from the
                     // logical address that later status messages use.
                     RemoteCommand loaderDescriptorCmd = new RemoteCommand("LoaderInterface", mCommServiceConnection.ClientID, "LoaderDescriptor", Convert.ToBase64String(stream.ToArray()), "SingleNode", "");
-                    (Encoding.GetEncoding("ISO-8859-1")).GetString(loaderDescriptorCmd.ToStream());
                     mCommServiceConnection.Send(loaderDescriptorCmd);
                 }
             }
